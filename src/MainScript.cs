@@ -9,6 +9,7 @@ public class MainScript : MonoBehaviour
 		RACER,
 		PERSPEC
 	}
+	public enum Partes { Carenagem = 0, Chassi = 1, Roda = 4, Motor = 8 }
 	
 	//===[Constantes]===
 	public const string DOMAIN_SERVER = "http://www.qubyteinteractive.example";

@@ -36,7 +36,7 @@ public class NetworkRecordsView : MonoBehaviour {
 				recordList = leaderboard.GetLeaderboard();
 				FillLeaderBoardInfo();
 				AvisoPane.transform.position = new Vector3(10000,10000,10000);
-			}else if(state > LeaderboardManager.SMStates.TRANSACTION_CANCELLED){
+			}else if(state > LeaderboardManager.SMStates.TRANSACTION_FINISHED_OK){
 				requested = false;
 				AvisoMsg.Text = "THERE WAS AN ERROR\nCONNECTING TO THE\nLEADERBOARD. PLEASE\nTRY AGAIN LATER.";
 			}

@@ -1,0 +1,9 @@
+using UnityEngine;
+
+/// <summary>
+/// The downloaded tracks scene: PistaAtualID is the TrackID of the selected track.
+/// </summary>
+public class DownloadedTrackLoad : MonoBehaviour {
+
+	public static int PistaAtualID = 0;
+}
