@@ -192,9 +192,11 @@ public class Contest : MonoBehaviour
             if (x == 0) 
             {
                 botoesSelecaoPistas[x].renderer.enabled = true;
-                // The selected track is the slot position plus the scroll offset. For example,
-                // slot 1 with offset 2 is track 3.
+                // The selected track is the slot position plus the scroll offset, plus one once the
+                // strip has skipped the winner. For example, slot 1 with offset 2 is track 3.
                 pistaSelecionadaQualifiers = x + indiceQualifiers;
+                if (indexWinner >= indiceQualifiers && indexWinner <= pistaSelecionadaQualifiers)
+                    pistaSelecionadaQualifiers++;
                 fillPistaQualifiersDestaque(pistaSelecionadaQualifiers);
                 index = pistaSelecionadaQualifiers;
             }
@@ -211,6 +213,8 @@ public class Contest : MonoBehaviour
             {
                 botoesSelecaoPistas[x].renderer.enabled = true;
                 pistaSelecionadaQualifiers = x + indiceQualifiers;
+                if (indexWinner >= indiceQualifiers && indexWinner <= pistaSelecionadaQualifiers)
+                    pistaSelecionadaQualifiers++;
                 fillPistaQualifiersDestaque(pistaSelecionadaQualifiers);
                 index = pistaSelecionadaQualifiers;
             }
@@ -227,6 +231,8 @@ public class Contest : MonoBehaviour
             {
                 botoesSelecaoPistas[x].renderer.enabled = true;
                 pistaSelecionadaQualifiers = x + indiceQualifiers;
+                if (indexWinner >= indiceQualifiers && indexWinner <= pistaSelecionadaQualifiers)
+                    pistaSelecionadaQualifiers++;
                 fillPistaQualifiersDestaque(pistaSelecionadaQualifiers);
                 index = pistaSelecionadaQualifiers;
             }
@@ -320,6 +326,8 @@ public class Contest : MonoBehaviour
                     estadoEstrela = trackinfo[idx].RateAverage > y ? estrelaSim : estrelaNao;
                     estrelasQualifiers[x, y].spriteId = estrelasQualifiers[x, y].GetSpriteIdByName(estadoEstrela);
                 }
+
+                idx = idx + 1;
             }
         }
     }
@@ -561,8 +569,6 @@ public class Contest : MonoBehaviour
                 trackinfo[x].TrackContest = 1;
             }
 
-            // The shuffle runs after indexWinner was recorded, so the winner's slot may since have
-            // been swapped.
             RandomTrackInfo();
             FillPanelTrack0();
         }
@@ -815,9 +821,7 @@ public class Contest : MonoBehaviour
         esconderMostrarCameras(true);
         telaAtual = telas.qualifiers;
         fillPistasQualifiers(indiceQualifiers);
-        // The detail panel shows the entry at the scroll offset. This can differ from the strip,
-        // which skips the winner.
-        fillPistaQualifiersDestaque(indiceQualifiers);
+        fillPistaQualifiersDestaque(pistaSelecionadaQualifiers);
         panelManager.BringIn("Panel_Qualifiers");
         mensagemLoading.gameObject.SetActiveRecursively(false);
     }
@@ -955,6 +959,11 @@ public class Contest : MonoBehaviour
             CustomTrackInfo temp = trackinfo[x];
             trackinfo[x] = trackinfo[idxZERO];
             trackinfo[idxZERO] = temp;
+            // indexWinner follows the winner to its new slot.
+            if (indexWinner == x)
+                indexWinner = idxZERO;
+            else if (indexWinner == idxZERO)
+                indexWinner = x;
         }
     }
 	

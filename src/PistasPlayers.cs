@@ -1353,19 +1353,12 @@ private void resetaPistaPosicaoZero()
 	}
 
 
-	private void salvaMudancas()
+	private void salvaMudancas(CustomTrackInfo pista)
 	{
-		string[] pistaDownloadNomes = PlayerPrefsX.GetStringArray("pistaNomes_downloaded", '|',string.Empty,0);
-		// This appends the id without checking for duplicates, so each call adds another copy of
-		// the id.
-		string[] pistaDownloadNomesTemp = new string[pistaDownloadNomes.Length+1];
-		
-		System.Array.Copy(pistaDownloadNomes, pistaDownloadNomesTemp, pistaDownloadNomes.Length);
-		int idx = curPag%trackinfo.Length + numeroPistaSelecionada;
-		pistaDownloadNomesTemp[pistaDownloadNomes.Length] = trackinfo[idx].TrackID.ToString();
-		
-		PlayerPrefsX.SetStringArray("pistaNomes_downloaded", '|', pistaDownloadNomesTemp);
-		SendStatistics.send("CustomTrack_Download");
+		CustomTrackInfo salva = new CustomTrackInfo(PlayerPrefsX.GetStringArray("trackInfo_"+pista.TrackID));
+		salva.BestLap = pista.BestLap;
+		salva.TotalDownloads = pista.TotalDownloads;
+		PlayerPrefsX.SetStringArray("trackInfo_"+pista.TrackID, salva.ToStringArray());
 	}
 
 	private void mudarValores()
@@ -1382,13 +1375,13 @@ private void resetaPistaPosicaoZero()
 					if(PistasDownload[i].BestLap != trackinfo[idxCenas+j].BestLap)
 	                {
 	                    PistasDownload[i].BestLap = trackinfo[idxCenas+j].BestLap;
-	                    salvaMudancas();
+	                    salvaMudancas(PistasDownload[i]);
 	                }
 	                
 					if(PistasDownload[i].TotalDownloads != trackinfo[idxCenas+j].TotalDownloads)
 	                {
 	                    PistasDownload[i].TotalDownloads = trackinfo[idxCenas+j].TotalDownloads;
-	                    salvaMudancas();
+	                    salvaMudancas(PistasDownload[i]);
 	                }
 	            }
 	        }

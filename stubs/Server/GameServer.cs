@@ -1,6 +1,7 @@
 // Stands in for the game's web server (shared tracks, community, contest, leaderboard, special
 // offers): plain HTTP on 127.0.0.1, data in memory. Run it with `dotnet run --project stubs/Server
-// -- [port]` (default 8080), or in-process: GameServer.Start(port) (0 = a free port), Port, Stop().
+// -- [port]` (default 8080), or in-process: GameServer.Start(port) (0 = a free port), Port, Stop(), and
+// for a test to look at: Held(id) (a track as it stands) and Received(request, field) (the values sent).
 // Requests are matched on the last path segment, so any host and folder the game names will do.
 using System;
 using System.Collections.Generic;
@@ -21,7 +22,7 @@ public class GameServer
 	const string ENCRYPT_KEY = "HighTechRacing";
 	static readonly string SCORE_HASH = Md5("HASH_SECRET_PLACEHOLDER");
 
-	class Track
+	public class Track
 	{
 		public int id, version = 1, downloads;
 		public string name, createdBy, content, country = "", identifier;
@@ -51,6 +52,7 @@ public class GameServer
 	readonly Dictionary<string, List<Score>> scores = new Dictionary<string, List<Score>>();
 	readonly Dictionary<string, byte[]> images = new Dictionary<string, byte[]>();
 	readonly Dictionary<string, string> emails = new Dictionary<string, string>();
+	readonly List<KeyValuePair<string, Form>> received = new List<KeyValuePair<string, Form>>();
 	int nextId = 1;
 
 	public int Port { get; private set; }
@@ -91,6 +93,18 @@ public class GameServer
 	public void Stop()
 	{
 		try { listener.Close(); } catch (ObjectDisposedException) { }
+	}
+
+	/// <summary>The track held under that id (null when none), as it stands now.</summary>
+	public Track Held(int id)
+	{
+		lock (gate) return tracks.FirstOrDefault(t => t.id == id);
+	}
+
+	/// <summary>The values of a field in the requests made to that path so far (e.g. "rate_track", "contest"), oldest first.</summary>
+	public string[] Received(string request, string field)
+	{
+		lock (gate) return received.Where(r => r.Key == request).Select(r => r.Value[field]).ToArray();
 	}
 
 	// Five contest qualifiers, track 3 the winner; shared tracks get ids from 6 on.
@@ -142,6 +156,7 @@ public class GameServer
 		string last = path.Length > 0 ? Unescape(path[path.Length - 1]) : "";
 		string name = last.EndsWith(".php") ? last.Substring(0, last.Length - 4) : last;
 		Form f = ReadForm(ctx.Request, q < 0 ? "" : raw.Substring(q + 1));
+		received.Add(new KeyValuePair<string, Form>(name, f));
 
 		if (path.Length >= 2 && path[path.Length - 2] == "upload")
 		{
