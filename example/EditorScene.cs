@@ -34,6 +34,7 @@ public static class EditorScene
 			GameObject panel = new GameObject("Panel" + i);
 			panel.transform.parent = editor.pecasPanelManager.transform;
 			panel.AddComponent<UIPanel>().index = i;
+			if (i == 0) editor.pecasPanelManager.initialPanel = panel.GetComponent<UIPanel>();
 		}
 		EngineHost.FillPlaceholders(editor);
 		editor.panelManagerPopUp.BringIn("EMPTY");

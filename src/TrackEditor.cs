@@ -279,6 +279,9 @@ public class TrackEditor : MonoBehaviour
 		// while a button is held.
 		mainTampa.gameObject.SetActiveRecursively(false);
 		pecasTampa.gameObject.SetActiveRecursively(false);
+
+		if (Input.GetKeyDown(KeyCode.Escape))
+			HandleEscapeKey();
         
         /***************BOTOES DINAMICOS***********************/
         if (pistaFechada)
@@ -478,6 +481,7 @@ public class TrackEditor : MonoBehaviour
                 }
                 else if (pistavec[i] == -1)
                 {
+                    OrganizadorPecas.gameObject.SetActiveRecursively(true);
                     botaoCloseTrack.gameObject.SetActiveRecursively(false);
                     botaoReopenTrack.gameObject.SetActiveRecursively(false);
                     botaoTestTrack.gameObject.SetActiveRecursively(false);
@@ -842,7 +846,8 @@ public class TrackEditor : MonoBehaviour
                 return;
 				                }
                                 // In the ordinary replace path, only the previous instance of this
-                                // slot is destroyed.
+                                // slot is destroyed, and a pending delete ends here.
+                                deletando = false;
                                 DestroyImmediate(DeadPiece);
             }
         }
@@ -1073,13 +1078,15 @@ public class TrackEditor : MonoBehaviour
                     pistavec[i] = -1;
                 }
 
+                tamanhoVetor = trackTemp.Length;
+                index = ultimo = guardaUltimoIndexPeca = trackTemp.Length - 1;
                 PistaInfo = ScriptableObject.CreateInstance<CustomTrackInfo>();
                 PistaInfo.TrackName = Pistanome;
                 PistaInfo.BestPlayer = Player.NONE_SELECTED;
                 PistaInfo.BestLap = record;
+                PistaInfo.TrackDesign = HTRUtils.IntArrayToString(trackTemp);
 
-                PlayerPrefsX.SetStringArray(Pistanome + "_trackInfo",
-                    new[] {PistaInfo.ToString()});
+                PlayerPrefsX.SetStringArray(Pistanome + "_trackInfo", PistaInfo.ToStringArray());
             }
             centralizarCam = true;
 		}
@@ -1430,9 +1437,10 @@ public class TrackEditor : MonoBehaviour
 		public void EscolheReta()
 		{             //solved: esta independente de peça, para padronização aqui poderia ser usado SelecionaPeca_reta()
 			// During reopen, only the tail cursors move to the current slot and nothing is
-			// regenerated.
+			// regenerated. The flag holds for that one call.
 			if(abrindoPista)
 			{
+				abrindoPista = false;
 				guardaUltimoIndexPeca = ultimo = index;
 				centralizarCam = true;
 				return;
@@ -1447,6 +1455,7 @@ public class TrackEditor : MonoBehaviour
 				index = ultimo = guardaUltimoIndexPeca;
 				pistavec[guardaUltimoIndexPeca] = 0;
 				GeraPistaM(index);
+				MataPistaF(index);
 				centralizarCam = true;
 				pecaOver = 0;
 			}
@@ -1492,6 +1501,7 @@ public class TrackEditor : MonoBehaviour
 				j++;
 				
 			}
+			pecascolocadas[j] = null;
 		j = index;
 		while(pistavec[j+1] != -1) // caso o proximo seja -1 para e agora tem que mudar a posição do atual que seria o fim
 		{
@@ -1531,9 +1541,12 @@ public class TrackEditor : MonoBehaviour
 			}
 			////////////////////bloco padrão, deletar ultima peça deu problema pq resgata a ultima referencia de fina antes da ultima instanciada em toda a pista, se for clicado o desfazer tem que auterar a logica
 			centralizarCam = true;
-            // On a closed track, or at slot 0, nothing more is deleted.
+            // On a closed track, or at slot 0, nothing more is deleted and no delete is pending.
             if (pistaFechada || index <= 0)
+            {
+                deletando = false;
                 return;
+            }
             pecascolocadas[index].SetActiveRecursively(true);
 			
 			// A piece inside the track is removed and the array is compacted. A tail piece is
@@ -1694,6 +1707,7 @@ public class TrackEditor : MonoBehaviour
 		
 		private void CancelQuit()
 		{
+			panelManagerPopUp.BringIn("EMPTY");
 			panelManager.BringIn("EDITOR");
 		}
 		
