@@ -225,7 +225,7 @@ public class PlayerTrackLoad : MonoBehaviour
 
 	void estadosSetas(){
 		if (numerodapista < Pistas.Count - 1) {
-			if (setaProximaUIButton.controlState == UIButton.CONTROL_STATE.UP) {								
+			if (setaProximaUIButton.controlState == UIButton.CONTROL_STATE.NORMAL) {								
 				setaProximaSprite.spriteId = setaProximaSprite.GetSpriteIdByName (estadoUp);
 			}
 			
@@ -233,7 +233,7 @@ public class PlayerTrackLoad : MonoBehaviour
 				setaProximaSprite.spriteId = setaProximaSprite.GetSpriteIdByName (estadoOver);		
 			}
 			
-			if (setaProximaUIButton.controlState == UIButton.CONTROL_STATE.DOWN) {			
+			if (setaProximaUIButton.controlState == UIButton.CONTROL_STATE.ACTIVE) {			
 				setaProximaSprite.spriteId = setaProximaSprite.GetSpriteIdByName (estadoActive);
 			}
 		} else {	
@@ -241,7 +241,7 @@ public class PlayerTrackLoad : MonoBehaviour
 		}
 		
 		if (numerodapista != 0) {		
-			if (setaAnteriorUIButton.controlState == UIButton.CONTROL_STATE.UP) {			
+			if (setaAnteriorUIButton.controlState == UIButton.CONTROL_STATE.NORMAL) {			
 				setaAnteriorSprite.spriteId = setaAnteriorSprite.GetSpriteIdByName (estadoUp);
 			}
 			
@@ -249,7 +249,7 @@ public class PlayerTrackLoad : MonoBehaviour
 				setaAnteriorSprite.spriteId = setaAnteriorSprite.GetSpriteIdByName (estadoOver);		
 			}
 			
-			if (setaAnteriorUIButton.controlState == UIButton.CONTROL_STATE.DOWN) {			
+			if (setaAnteriorUIButton.controlState == UIButton.CONTROL_STATE.ACTIVE) {			
 				setaAnteriorSprite.spriteId = setaAnteriorSprite.GetSpriteIdByName (estadoActive);
 			}
 			
@@ -604,9 +604,11 @@ public class PlayerTrackLoad : MonoBehaviour
 				if (numerodapista + 1 < Pistas.Count) {
 						numerodapista++;
 				}
-				if (moedas.Length > 0 && paidasMoedas != null) {
-						paidasMoedas.gameObject.SetActiveRecursively (false);
-						paidasMoedas.gameObject.active = true;	 
+				if (moedas.Length > 0) {
+						if (paidasMoedas != null) {
+								paidasMoedas.gameObject.SetActiveRecursively (false);
+								paidasMoedas.gameObject.active = true;
+						}
 						bestTime.text = HTRUtils.FmtTime (Pistas [numerodapista].BestLap);
 						bestTime.Commit ();
 			
@@ -623,9 +625,11 @@ public class PlayerTrackLoad : MonoBehaviour
 				if (numerodapista > 0) {
 						numerodapista--;
 				} 
-				if (moedas.Length > 0 && paidasMoedas != null) {
-						paidasMoedas.gameObject.SetActiveRecursively (false);
-						paidasMoedas.gameObject.active = true;	 
+				if (moedas.Length > 0) {
+						if (paidasMoedas != null) {
+								paidasMoedas.gameObject.SetActiveRecursively (false);
+								paidasMoedas.gameObject.active = true;
+						}
 						bestTime.text = HTRUtils.FmtTime (Pistas [numerodapista].BestLap);
 						bestTime.Commit ();
 				}
