@@ -105,7 +105,7 @@ public class PositionControl : MonoBehaviour {
 				{
 					CarrosT[i].finish = true;
 					
-					if(CarrosT[i].TotalTime < timecar && timecar > 0)
+					if(CarrosT[i].TotalTime <= timecar && timecar > 0)
 					{
 						CarrosT[i].TotalTime = timecar + 1;
 					}
