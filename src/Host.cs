@@ -22,8 +22,8 @@ public class Host: System.IComparable
 		if (outro.ping.isDone )
 		{
 			if ( outro.ping.time > ping.time)
-				return 1;
-			return -1;
+				return -1;
+			return 1;
 		}
 		
 		return  -1;

@@ -243,11 +243,11 @@ public class ServerControl : MonoBehaviour {
 		string [] nomesv =  new string [nomes.Length];
 		string [] cstats =  new string [nomes.Length];
 		
-		// Keeps only saved tracks whose int array ends with 10. Walking backwards stores them
+		// Keeps only saved tracks whose design ends with 10. Walking backwards stores them
 		// reversed, and LoadDialog walks back again, restoring the saved order.
 		for (int i = nomes.Length -1; i >= 0 ; i--)
 		{
-			 int [] pistaa = PlayerPrefsX.GetIntArray(nomes[i] + "_track");	
+			 int [] pistaa = PlayerPrefsX.ConvertStringtoIntArray(semente.GetPistaString(nomes[i]));	
 			if (pistaa.Length == 0)
 			{
 				continue;

@@ -1,10 +1,10 @@
 // Stand-in for the Unity 3.x engine's networking (Network, NetworkView, MasterServer, Ping, BitStream):
 // a plain in-process stand-in. This process is one peer; the master server's host list is one list in
 // memory; RPCs run the [RPC] methods of the view's GameObject when they are meant for this peer
-// (All/AllBuffered, or this peer as target) and are logged in Network.sentRPCs otherwise. The
-// engine's callbacks (OnServerInitialized, OnConnectedToServer, OnPlayerConnected, OnMasterServerEvent,
-// ...) reach every behaviour at the next frame. A test plays the other peers through the few members
-// marked "stand-in only".
+// (All/AllBuffered, or this peer as target), and those that reach other peers (Others, All, another
+// target) are logged in Network.sentRPCs. The engine's callbacks (OnServerInitialized,
+// OnConnectedToServer, OnPlayerConnected, OnMasterServerEvent, ...) reach every behaviour at the next
+// frame. A test plays the other peers through the few members marked "stand-in only".
 using System;
 using System.Collections.Generic;
 using System.Reflection;
@@ -138,20 +138,23 @@ namespace UnityEngine
 
 		public void RPC(string name, RPCMode mode, params object[] args)
 		{
-			if (mode == RPCMode.All || mode == RPCMode.AllBuffered || (mode == RPCMode.Server && Network.isServer)) Run(name, args);
-			else Network.sentRPCs.Add(new SentRPC { name = name, view = this, args = args, mode = mode });
+			if (mode != RPCMode.Server || !Network.isServer) Network.sentRPCs.Add(new SentRPC { name = name, view = this, args = args, mode = mode });
+			if (mode == RPCMode.All || mode == RPCMode.AllBuffered || (mode == RPCMode.Server && Network.isServer)) Run(name, args, Network.player);
 		}
 
 		public void RPC(string name, NetworkPlayer target, params object[] args)
 		{
-			if (target == Network.player) Run(name, args);
+			if (target == Network.player) Run(name, args, Network.player);
 			else Network.sentRPCs.Add(new SentRPC { name = name, view = this, args = args, mode = RPCMode.Others, target = target });
 		}
 
+		// stand-in only: an RPC that another peer sent to this view arrives here
+		public void Receive(NetworkPlayer sender, string name, params object[] args) { Run(name, args, sender); }
+
 		// runs the [RPC] methods of that name on this GameObject, as the arrival of the call does
-		internal void Run(string name, object[] args)
+		internal void Run(string name, object[] args, NetworkPlayer sender)
 		{
-			NetworkMessageInfo info = new NetworkMessageInfo { sender = Network.player, networkView = this };
+			NetworkMessageInfo info = new NetworkMessageInfo { sender = sender, networkView = this };
 			foreach (Component c in gameObject.components.ToArray())
 			{
 				if (!(c is MonoBehaviour) || c.destroyed) continue;
