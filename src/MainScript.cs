@@ -279,9 +279,7 @@ public class MainScript : MonoBehaviour
 	
 	public static string GetPlayerStateAsJSON()
 	{
-		// Uses the rotated stored value of grana, not getGrana(), so the coins written here differ
-		// from the balance.
-		string coins = "coins:" + grana;
+		string coins = "coins:" + getGrana();
 		string chassis = string.Empty;
 		string engines = string.Empty;
 		string wheels = string.Empty;
@@ -596,9 +594,6 @@ public class MainScript : MonoBehaviour
 				selectedLanguage = LocalizedStringsList.Lang.English;
 				PlayerPrefs.SetInt("selectedLanguage", (int) selectedLanguage);
 			}
-			// The language read or saved above is overwritten here, so the strings always load in
-			// Portuguese.
-			selectedLanguage = LocalizedStringsList.Lang.Portuguese;
 			LocalizedString = new LocalizedStringsList(selectedLanguage);
 		}
 		//---------------------------------------------------------------------

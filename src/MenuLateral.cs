@@ -117,7 +117,7 @@ public class MenuLateral : MonoBehaviour {
     public void QuickRace() {
         MainScript.isQuickPlay = true;
         int maximo = -1;
-        for (int i = 0; i < MainScript.Colocacoes.Length; ++i) {
+        for (int i = 0; i < MainScript.Colocacoes[MainScript.dificuldade].Length; ++i) {
             maximo++;
             if (MainScript.Colocacoes[MainScript.dificuldade][i] != 1) {
                 break;
