@@ -167,7 +167,13 @@ public class OrbitCam : MonoBehaviour
 			}
 		}
 		if(isTouching){
-			Touch touch = Input.GetTouch(touchStart.fingerId);
+			// The dragging finger is found by its id; a finger that is gone ends the drag.
+			Touch touch = touchStart;
+			touch.phase = TouchPhase.Ended;
+			foreach(Touch t in Input.touches){
+				if(t.fingerId == touchStart.fingerId)
+					touch = t;
+			}
 			if(touch.phase == TouchPhase.Moved){
 				Vector3 deltaTouch = touch.deltaPosition;
 				xDeg += deltaTouch.x * xSpeed * 0.02f;
