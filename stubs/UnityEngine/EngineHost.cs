@@ -102,7 +102,7 @@ namespace UnityEngine
 		public static void Reset()
 		{
 			foreach (GameObject go in objects.ToArray())
-				if (go.transform.parent == null) go.DestroyNow();
+				if (go.transform.parent == null) Guard(go.DestroyNow);
 			objects.Clear();
 			behaviours.Clear();
 			timers.Clear();
