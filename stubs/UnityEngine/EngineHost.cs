@@ -231,15 +231,16 @@ namespace UnityEngine
 			for (int i = 0; i < count; i++) Frame();
 		}
 
-		// runs frames until the condition holds (true) or maxFrames have run (false); sleeps a little
-		// between frames, so that replies from a server can arrive
+		// runs frames until the condition holds (true) or maxFrames have run (false); before each
+		// frame it waits (up to 10 s) for the replies of the requests sent, so a slow machine does not
+		// run into the game's own timeouts
 		public static bool RunUntil(Func<bool> condition, int maxFrames = 3000)
 		{
 			for (int i = 0; i < maxFrames; i++)
 			{
 				if (condition()) return true;
+				for (int w = 0; w < 1000 && WWW.pending > 0; w++) System.Threading.Thread.Sleep(10);
 				Frame();
-				System.Threading.Thread.Sleep(1);
 			}
 			return condition();
 		}

@@ -45,6 +45,8 @@ namespace UnityEngine
 		private readonly Task task;
 		private byte[] body = new byte[0];
 		private string failure;
+		// requests sent and not answered yet
+		internal static int pending;
 
 		public string url { get; private set; }
 
@@ -67,6 +69,7 @@ namespace UnityEngine
 
 		private async Task Run(Func<Task<HttpResponseMessage>> send)
 		{
+			System.Threading.Interlocked.Increment(ref pending);
 			try
 			{
 				using (HttpResponseMessage r = await send().ConfigureAwait(false))
@@ -78,6 +81,10 @@ namespace UnityEngine
 			catch (Exception e)
 			{
 				failure = e.InnerException != null ? e.InnerException.Message : e.Message;
+			}
+			finally
+			{
+				System.Threading.Interlocked.Decrement(ref pending);
 			}
 		}
 
