@@ -273,7 +273,7 @@ namespace UnityEngine
 		public static int seed { set { rng = new System.Random(value); } }
 		// int: upper bound exclusive; float: both bounds inclusive
 		public static int Range(int min, int max) { return max <= min ? min : rng.Next(min, max); }
-		public static float Range(float min, float max) { return min + (float)rng.NextDouble() * (max - min); }
+		public static float Range(float min, float max) { return min + (float)(rng.Next(int.MaxValue) / (double)(int.MaxValue - 1)) * (max - min); }
 		public static float value { get { return (float)rng.NextDouble(); } }
 	}
 }
