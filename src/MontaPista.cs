@@ -26,7 +26,7 @@ public class MontaPista : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Chains the pieces as PlayerTrackLoad.GeraPistaM does, then moves the whole preview so the
+	/// Chains the pieces as the race track builder does, then moves the whole preview so the
 	/// middle of the pieces' x/z box lies on this transform. Example: pieces from x 0 to 40 move
 	/// back by 20.
 	/// </summary>
@@ -36,32 +36,14 @@ public class MontaPista : MonoBehaviour
 		Paidetodos.transform.position = transform.position;
 		Paidetodos.transform.rotation = transform.rotation;
 		Paidetodos.transform.parent = transform;
-		Vector3 positione = transform.position;
-		Quaternion rotatione = transform.rotation;
-		Vector3 min = positione;
-		Vector3 max = positione;
-		for(int i = 0; i < pistavec.Length; i++)
+		Vector3 min = transform.position;
+		Vector3 max = transform.position;
+		foreach (GameObject peca in TrackEd.GeraPistaM(pistavec, pecas, Paidetodos, transform))
 		{
-			if(pistavec[i] < 0 || pistavec[i] >= pecas.Length || !pecas[pistavec[i]])
+			if(!peca)
 				continue;
-			GameObject peca = (GameObject) Instantiate(pecas[pistavec[i]], positione, rotatione);
-			peca.name = peca.name + i;
-			peca.transform.parent = Paidetodos.transform;
-			if(pistavec[i] == 10)
-			{
-				Transform child = peca.transform.FindChild("joint2");
-				child.parent = Paidetodos.transform;
-				child.position = transform.position;
-				child.rotation = transform.rotation;
-			}
 			min = Vector3.Min(min, peca.transform.position);
 			max = Vector3.Max(max, peca.transform.position);
-			Transform locator = peca.transform.Find("locator1");
-			if(locator)
-			{
-				positione = locator.position;
-				rotatione = locator.rotation;
-			}
 		}
 		foreach (Transform t in Paidetodos.GetComponentsInChildren<Transform>(true))
 		{

@@ -25,7 +25,7 @@ public class TrackEd : MonoBehaviour
 			if(pistavec == null)
 				return;
 			MataPistaF();
-			GeraPistaM();
+			pecascolocadas = GeraPistaM(pistavec, pecas, Paidetodos, largada);
 			OrganizaWP();
 		}
 	}
@@ -39,24 +39,29 @@ public class TrackEd : MonoBehaviour
 		Paidetodos.transform.rotation = transform.rotation;
 	}
 
-	void GeraPistaM()
+	/// <summary>
+	/// Chains pecas[id] for each id of pistavec under paidetodos, the first at its position and
+	/// rotation, each next one at the "locator1" of the piece before; the closing piece 10 pins its
+	/// "joint2" on chegada. Ids that pecas lacks are skipped. The montage preview builds the same way.
+	/// </summary>
+	public static GameObject[] GeraPistaM(int[] pistavec, GameObject[] pecas, GameObject paidetodos, Transform chegada)
 	{
-		Vector3 positione = transform.position;
-		Quaternion rotatione = transform.rotation;
-		pecascolocadas = new GameObject[pistavec.Length];
+		Vector3 positione = paidetodos.transform.position;
+		Quaternion rotatione = paidetodos.transform.rotation;
+		GameObject[] pecascolocadas = new GameObject[pistavec.Length];
 		for(int i = 0; i < pistavec.Length; i++)
 		{
 			if(pistavec[i] < 0 || pistavec[i] >= pecas.Length || !pecas[pistavec[i]])
 				continue;
 			pecascolocadas[i] = (GameObject) Instantiate(pecas[pistavec[i]], positione, rotatione);
 			pecascolocadas[i].name = pecascolocadas[i].name + i;
-			pecascolocadas[i].transform.parent = Paidetodos.transform;
+			pecascolocadas[i].transform.parent = paidetodos.transform;
 			if(pistavec[i] == 10)
 			{
 				Transform child = pecascolocadas[i].transform.FindChild("joint2");
-				child.parent = Paidetodos.transform;
-				child.position = largada.position;
-				child.rotation = largada.rotation;
+				child.parent = paidetodos.transform;
+				child.position = chegada.position;
+				child.rotation = chegada.rotation;
 			}
 			Transform locator = pecascolocadas[i].transform.Find("locator1");
 			if(locator)
@@ -65,6 +70,7 @@ public class TrackEd : MonoBehaviour
 				rotatione = locator.rotation;
 			}
 		}
+		return pecascolocadas;
 	}
 
 	/// <summary>
