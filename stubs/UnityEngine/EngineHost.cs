@@ -150,11 +150,11 @@ namespace UnityEngine
 		public static void SetAxis(string axis, float value) { Input.axes[axis] = value; }
 		public static void SetTouches(params Touch[] touches) { Input.touchList = touches; }
 
-		private static void Each(string message, Func<MonoBehaviour, bool> which)
+		private static void Each(string message)
 		{
 			foreach (MonoBehaviour mb in behaviours.ToArray())
 			{
-				if (!mb.Running || mb.owner.IsAsset || !which(mb)) continue;
+				if (!mb.Running || mb.owner.IsAsset) continue;
 				Guard(() => Messages.Call(mb, message, null));
 			}
 		}
@@ -193,9 +193,9 @@ namespace UnityEngine
 			Input.NextFrame();
 			Network.Pump();
 			StartPending();
-			Each("FixedUpdate", mb => true);
+			Each("FixedUpdate");
 			StartPending();
-			Each("Update", mb => true);
+			Each("Update");
 			StepCoroutines(false);
 			foreach (Timer t in timers.ToArray())
 			{
@@ -203,7 +203,7 @@ namespace UnityEngine
 				if (t.repeat < 0) timers.Remove(t); else t.due += Math.Max(t.repeat, 1e-6f);
 				if (!t.owner.destroyed) Guard(() => Messages.Call(t.owner, t.method, null));
 			}
-			Each("LateUpdate", mb => true);
+			Each("LateUpdate");
 			StepCoroutines(true);
 			foreach (PendingDestroy d in destroys.ToArray())
 			{
