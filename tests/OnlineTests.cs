@@ -9,29 +9,27 @@ using Xunit;
 // the contest and the special offers.
 public class OnlineTests : GameTest
 {
-	// the screen's script on a scene of blank placeholder objects: each empty public object field
-	// gets one, each array n of them ("field=count" sets another count), each with a renderer and
-	// each track preview with the pieces
+	// the screen's script on a scene of blank placeholder objects: each empty public array gets n of
+	// them ("field=count" sets another count), each other object field one, each track preview the pieces
 	static T Build<T>(int n, params string[] counts) where T : MonoBehaviour
 	{
 		T s = new GameObject(typeof(T).Name).AddComponent<T>();
-		GameObject[] pecas = Pieces.Make();
 		foreach (FieldInfo f in typeof(T).GetFields(BindingFlags.Instance | BindingFlags.Public))
 		{
-			Type t = f.FieldType.IsArray ? f.FieldType.GetElementType() : f.FieldType;
-			if (f.GetValue(s) != null || t.IsAbstract || !(t == typeof(GameObject) || typeof(Component).IsAssignableFrom(t))) continue;
+			Type t = f.FieldType.GetElementType();
+			if (!f.FieldType.IsArray || f.GetValue(s) != null || t.IsAbstract || !(t == typeof(GameObject) || typeof(Component).IsAssignableFrom(t))) continue;
 			string count = counts.FirstOrDefault(c => c.StartsWith(f.Name + "="));
-			Array a = f.FieldType.IsArray ? Array.CreateInstance(t, count == null ? n : int.Parse(count.Substring(f.Name.Length + 1))) : null;
-			for (int i = 0; i < (a == null ? 1 : a.Length); i++)
+			Array a = Array.CreateInstance(t, count == null ? n : int.Parse(count.Substring(f.Name.Length + 1)));
+			for (int i = 0; i < a.Length; i++)
 			{
-				GameObject go = new GameObject(f.Name + (a == null ? "" : i.ToString()));
-				if (!typeof(Renderer).IsAssignableFrom(t)) go.AddComponent<MeshRenderer>();
-				object v = t == typeof(GameObject) ? go : t == typeof(Transform) ? go.transform : (object)go.AddComponent(t);
-				if (v is MontaPista) ((MontaPista)v).pecas = pecas;
-				if (a == null) f.SetValue(s, v); else a.SetValue(v, i);
+				GameObject go = new GameObject(f.Name + i);
+				a.SetValue(t == typeof(GameObject) ? go : t == typeof(Transform) ? go.transform : (object)go.AddComponent(t), i);
 			}
-			if (a != null) f.SetValue(s, a);
+			f.SetValue(s, a);
 		}
+		EngineHost.FillPlaceholders(s);
+		GameObject[] pecas = Pieces.Make();
+		foreach (MontaPista preview in UnityEngine.Object.FindObjectsOfType(typeof(MontaPista))) preview.pecas = pecas;
 		return s;
 	}
 
