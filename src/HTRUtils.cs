@@ -11,7 +11,7 @@ using System.Text.RegularExpressions;
 public static class HTRUtils {
 
 	// The leaderboard server decodes the fields with the same key.
-	private static string CHAVE_ENCRYPT = "HighTechRacing";
+	private static string CHAVE_ENCRYPT = "ChaveDoPlacar";
 	private static Random random = new Random();
 	private static Regex emailRegex = new Regex(@"^[^@\s]+@[^@\s]+\.[^@\s]+$");
 

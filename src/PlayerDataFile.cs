@@ -3,7 +3,7 @@
 /// </summary>
 public class PlayerDataFile {
 
-	private static readonly byte[] chave = System.Text.Encoding.ASCII.GetBytes("HTR+PlayerData");
+	private static readonly byte[] chave = System.Text.Encoding.ASCII.GetBytes("DadosDoJogador");
 
 	public byte[] EncryptData(byte[] data) {
 		return Embaralha(data);

@@ -385,7 +385,7 @@ public class RaceTests : GameTest
 		foreach (string[] f in new[] { new[] { "hash", HTRUtils.Md5Sum(Hash) }, new[] { "track", "TR1_Pista03" }, new[] { "name", name },
 			new[] { "score", time }, new[] { "ip", ip }, new[] { "NomeDaBolha", car } })
 			form.AddField(f[0], f[1]);
-		Wait(new WWW("http://host/leaderboard/addscore_htr_plus.php", form));
+		Wait(new WWW("http://host/leaderboard/addscore.php", form));
 	}
 
 	[Fact]

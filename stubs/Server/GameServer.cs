@@ -19,7 +19,7 @@ using System.Threading;
 public class GameServer
 {
 	// HTRUtils.Encrypt's key and the secret whose MD5 the game sends as the leaderboard hash
-	const string ENCRYPT_KEY = "HighTechRacing";
+	const string ENCRYPT_KEY = "ChaveDoPlacar";
 	static readonly string SCORE_HASH = Md5("HASH_SECRET_PLACEHOLDER");
 
 	public class Track
