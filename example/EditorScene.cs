@@ -18,7 +18,9 @@ public static class EditorScene
 		editor.orbitCamScript = cam.AddComponent<OrbitCam>();
 		editor.orbitCamScript.editor = editor;
 		editor.pecas = Pieces.Make();
-		editor.pistavec = new int[40];
+		// room for 40 pieces: pecascolocadas keeps one slot after the last piece empty, pistavec the
+		// -1 that ends the design there
+		editor.pistavec = new int[41];
 		editor.pecascolocadas = new GameObject[41];
 		editor.botoesPecasOver = new UIButton[20];
 		for (int i = 0; i < editor.botoesPecasOver.Length; i++)

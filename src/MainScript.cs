@@ -117,9 +117,9 @@ public class MainScript : MonoBehaviour
 	public static int getIndex(string s)
 	{
 		int index;
-		// Drops the first five characters, so for "Pista07" this returns 7; a string shorter than
-		// five characters makes Remove throw.
-		if(int.TryParse(s.Remove(0, 5), out index))
+		// Drops the first five characters, so for "Pista07" this returns 7; a null string or one
+		// shorter than five characters answers -1, as a name without a track number does.
+		if(s != null && s.Length >= 5 && int.TryParse(s.Remove(0, 5), out index))
 			return index;
 		return -1;
 	}

@@ -1085,8 +1085,11 @@ public class TrackEditor : MonoBehaviour
                 PistaInfo.BestPlayer = Player.NONE_SELECTED;
                 PistaInfo.BestLap = record;
                 PistaInfo.TrackDesign = HTRUtils.IntArrayToString(trackTemp);
+                PistaInfo.IsClosed = trackTemp.Length > 0 && trackTemp[trackTemp.Length - 1] == 10;
+                PistaInfo.IsPlayer = true;
 
-                PlayerPrefsX.SetStringArray(Pistanome + "_trackInfo", PistaInfo.ToStringArray());
+                PlayerPrefsX.SetStringArray(Pistanome + "_trackInfo",
+                    new[] {PistaInfo.ToString()});
             }
             centralizarCam = true;
 		}
@@ -1363,8 +1366,9 @@ public class TrackEditor : MonoBehaviour
 		{
 			// nesse bloco organiza a posicao da camera na pista
 			centralizarCam = true;
-            // Advancing does nothing on a closed track or at the last slot of the storage array.
-            if (pistaFechada || index >= pecascolocadas.Length - 1)
+            // Advancing does nothing on a closed track or at the last slot of the storage array
+            // that a piece may take: GeraPistaM looks at the slot after it.
+            if (pistaFechada || index >= pecascolocadas.Length - 2)
                 return;
 			
 			pecascolocadas[index].SetActiveRecursively(true); // quando vc clica em avançar, voltar, deletar, as pecas que tavam em piscagem/sangue/pulsar vai aparecer por completo apos isso

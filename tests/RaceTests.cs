@@ -432,4 +432,15 @@ public class RaceTests : GameTest
 		Escape();
 		Assert.Equal(new[] { MainScript.loading, "TrackRecordsSelectionNovice" }, EngineHost.LoadedLevels);
 	}
+
+	[Fact]
+	public void EscapeOnTheLeaderboardOpenedWithNoTrackGoesBackToTheMenu()
+	{
+		NoServer();
+		NetworkRecordsView view = Leaderboard(null);
+		NetworkRecordsView.trackName = null; // the side menu opens it with no track chosen
+		Assert.True(EngineHost.RunUntil(() => view.AvisoMsg.Text.StartsWith("THERE WAS AN ERROR")));
+		Escape();
+		Assert.Equal(new[] { MainScript.loading, "Menu" }, EngineHost.LoadedLevels);
+	}
 }
