@@ -166,6 +166,16 @@ public class PlayerTracksTests : GameTest
 	}
 
 	[Fact]
+	public void ThePreviewTurnsAFifthOfARadianASecond()
+	{
+		Salva("Um", "0,0,10", 61.5f, -1);
+		Abre("Um");
+		float antes = tela.centro.localRotation.eulerAngles.y;
+		EngineHost.Frames((int)(1 / EngineHost.FrameStep));
+		Assert.Equal(0.2f * Mathf.Rad2Deg, tela.centro.localRotation.eulerAngles.y - antes, 2);
+	}
+
+	[Fact]
 	public void RunRacesOnTheShownTrackThroughTheLoadingScene()
 	{
 		MainScript.isCustomTrack = false;

@@ -204,6 +204,7 @@ namespace UnityEngine
 				if (!t.owner.destroyed) Guard(() => Messages.Call(t.owner, t.method, null));
 			}
 			Each("LateUpdate");
+			Guard(Network.SendStates);
 			StepCoroutines(true);
 			foreach (PendingDestroy d in destroys.ToArray())
 			{
