@@ -6,15 +6,14 @@ using UnityEngine;
 
 public struct POINTER_INFO
 {
-	public enum INPUT_EVENT { NO_CHANGE, PRESS, RELEASE, TAP, MOVE, MOVE_OFF, RELEASE_OFF, DRAG }
+	public enum INPUT_EVENT { PRESS, RELEASE, TAP, MOVE_OFF, RELEASE_OFF, DRAG }
 
 	public INPUT_EVENT evt;
 }
 
 public class UIButton : MonoBehaviour
 {
-	// UP and DOWN are names no button state takes: a button is NORMAL, OVER, ACTIVE or DISABLED
-	public enum CONTROL_STATE { NORMAL, OVER, ACTIVE, DISABLED, UP, DOWN }
+	public enum CONTROL_STATE { NORMAL, OVER, ACTIVE, DISABLED }
 
 	public MonoBehaviour scriptWithMethodToInvoke;
 	public string methodToInvoke = "";
@@ -59,16 +58,11 @@ public class UITextField : MonoBehaviour
 	public string Text { get { return text; } set { text = value ?? ""; } }
 }
 
-public class UISlider : MonoBehaviour
-{
-	public float defaultValue;
-	public float Value { get { return defaultValue; } set { defaultValue = Mathf.Clamp01(value); } }
-}
+public class UISlider : MonoBehaviour { }
 
 public class UIStateToggleBtn : MonoBehaviour
 {
 	private int state;
-	public int StateNum { get { return state; } }
 	public void SetState(int s) { state = s; }
 }
 

@@ -25,7 +25,6 @@ public class tk2dSlicedSprite : tk2dBaseSprite { }
 public class tk2dTextMesh : MonoBehaviour
 {
 	public string text = "";
-	public Color color = Color.white;
 	// the text as last committed (shown)
 	public string shownText { get; private set; }
 

@@ -51,7 +51,6 @@ public class GameServer
 	readonly List<Track> tracks = new List<Track>();
 	readonly Dictionary<string, List<Score>> scores = new Dictionary<string, List<Score>>();
 	readonly Dictionary<string, byte[]> images = new Dictionary<string, byte[]>();
-	readonly Dictionary<string, string> emails = new Dictionary<string, string>();
 	readonly List<KeyValuePair<string, Form>> received = new List<KeyValuePair<string, Form>>();
 	int nextId = 1;
 
@@ -181,7 +180,7 @@ public class GameServer
 			case "check_update_track": action = CheckUpdate; break;
 			case "share_track_contest_rules": action = ContestRules; break;
 			case "share_track_contest_check_track": action = ContestCheck; break;
-			case "special_offers": action = form => Error(0, ""); break;
+			case "special_offers": action = form => string.IsNullOrEmpty(form["platform"]) || string.IsNullOrEmpty(form["version"]) ? Error(1, "missing platform or version") : Error(0, ""); break;
 			default: Send(ctx, 404, "application/json", Json(Error(404, "unknown request " + name))); return;
 		}
 		if (string.IsNullOrEmpty(f["hash"]) || string.IsNullOrEmpty(f["identifier"])) Json(ctx, Error(2, "missing hash or identifier"));
@@ -282,7 +281,6 @@ public class GameServer
 	{
 		string email = f["email"];
 		if (email == null || !Regex.IsMatch(email, @"^[^@\s]+@[^@\s]+\.[^@\s]+$")) return Error(1, "invalid email");
-		emails[f["identifier"]] = email;
 		return Error(0, "");
 	}
 

@@ -14,7 +14,6 @@ namespace UnityEngine
 		public GameObject gameObject { get { return owner; } }
 		public Transform transform { get { return owner == null ? null : owner.transform; } }
 		public override string name { get { return owner.name; } set { owner.name = value; } }
-		public string tag { get { return owner.tag; } set { owner.tag = value; } }
 		// Unity 3: a component's active is its GameObject's
 		public bool active { get { return owner.active; } set { owner.active = value; } }
 
@@ -27,21 +26,11 @@ namespace UnityEngine
 		public NetworkView networkView { get { return owner.networkView; } }
 		public ParticleSystem particleSystem { get { return owner.particleSystem; } }
 
-		public Component GetComponent(Type type) { return owner.GetComponent(type); }
 		public T GetComponent<T>() where T : Component { return owner.GetComponent<T>(); }
 		public Component GetComponent(string type) { return owner.GetComponent(type); }
-		public Component[] GetComponents(Type type) { return owner.GetComponents(type); }
 		public T[] GetComponentsInChildren<T>() where T : Component { return owner.GetComponentsInChildren<T>(); }
 		public T[] GetComponentsInChildren<T>(bool includeInactive) where T : Component { return owner.GetComponentsInChildren<T>(includeInactive); }
-		public Component[] GetComponentsInChildren(Type type) { return owner.GetComponentsInChildren(type); }
-		public T GetComponentInChildren<T>() where T : Component { return owner.GetComponentInChildren<T>(); }
-		public bool CompareTag(string t) { return owner.tag == t; }
 
-		public void SendMessage(string methodName) { owner.SendMessage(methodName); }
-		public void SendMessage(string methodName, object value) { owner.SendMessage(methodName, value); }
-		public void SendMessage(string methodName, object value, SendMessageOptions options) { owner.SendMessage(methodName, value, options); }
-		public void BroadcastMessage(string methodName) { owner.BroadcastMessage(methodName); }
-		public void BroadcastMessage(string methodName, object value) { owner.BroadcastMessage(methodName, value); }
 
 		internal virtual Component CloneComponent()
 		{
@@ -143,21 +132,12 @@ namespace UnityEngine
 			c.Step();
 			return c;
 		}
-		public void StopCoroutine(string methodName)
-		{
-			foreach (Coroutine c in coroutines.ToArray())
-				if (c.methodName == methodName) c.Stop();
-		}
 		public void StopAllCoroutines()
 		{
 			foreach (Coroutine c in coroutines.ToArray()) c.Stop();
 		}
 
 		public void Invoke(string methodName, float time) { EngineHost.AddTimer(this, methodName, time, -1f); }
-		public void InvokeRepeating(string methodName, float time, float repeatRate) { EngineHost.AddTimer(this, methodName, time, repeatRate); }
-		public void CancelInvoke() { EngineHost.CancelTimers(this, null); }
-		public void CancelInvoke(string methodName) { EngineHost.CancelTimers(this, methodName); }
-		public bool IsInvoking(string methodName) { return EngineHost.HasTimer(this, methodName); }
 
 		public static void print(object message) { Debug.Log(message); }
 	}
@@ -171,8 +151,6 @@ namespace UnityEngine
 	}
 
 	public sealed class WaitForEndOfFrame : YieldInstruction { }
-
-	public sealed class WaitForFixedUpdate : YieldInstruction { }
 
 	public sealed class Coroutine : YieldInstruction
 	{
@@ -195,8 +173,6 @@ namespace UnityEngine
 			done = true;
 			owner.coroutines.Remove(this);
 		}
-
-		internal bool WaitsForEndOfFrame { get { return waitingOn is WaitForEndOfFrame; } }
 
 		// whether the routine may go on now (the end-of-frame pass asks with endOfFrame set)
 		internal bool Ready(bool endOfFrame)
@@ -245,8 +221,6 @@ namespace UnityEngine
 			cache[key] = m;
 			return m;
 		}
-
-		internal static bool Has(MonoBehaviour target, string name) { return Find(target.GetType(), name) != null; }
 
 		// calls the method; returns its result
 		internal static object Invoke(MonoBehaviour target, string name, object value)

@@ -31,10 +31,7 @@ namespace UnityEngine
 	{
 		public Shader shader;
 		public Color color = Color.white;
-		public Texture mainTexture;
 		public Material(Shader shader) { this.shader = shader; }
-		public Material(Material source) { shader = source.shader; color = source.color; mainTexture = source.mainTexture; }
-		public void SetColor(string property, Color c) { if (property == "_Color") color = c; }
 	}
 
 	public class Texture : Object
@@ -71,7 +68,6 @@ namespace UnityEngine
 				for (int x = 0; x < (int)source.width; x++) SetPixel(destX + x, destY + y, Color.black);
 		}
 		public void Apply() { }
-		public void Resize(int w, int h) { width = w; height = h; pixels = new Color[w * h]; }
 		internal override void DestroyNow() { base.DestroyNow(); pixels = new Color[0]; }
 
 		// a PNG file of the pixels (RGB, no filter, stored deflate blocks)
@@ -133,7 +129,6 @@ namespace UnityEngine
 	{
 		public bool enabled = true;
 		private Material mat;
-		public Material sharedMaterial { get { return mat; } set { mat = value; } }
 		public Material material
 		{
 			get { if (mat == null) mat = new Material((Shader)null); return mat; }
@@ -145,12 +140,10 @@ namespace UnityEngine
 
 	public enum RigidbodyInterpolation { None, Interpolate, Extrapolate }
 
-	public enum ForceMode { Force, Acceleration, Impulse, VelocityChange }
-
 	public class Rigidbody : Component
 	{
 		public Vector3 velocity, angularVelocity;
-		public float mass = 1f, drag, angularDrag = 0.05f;
+		public float mass = 1f;
 		public bool isKinematic, useGravity = true;
 		public RigidbodyInterpolation interpolation;
 
@@ -169,7 +162,6 @@ namespace UnityEngine
 	public class Collider : Component
 	{
 		public bool enabled = true;
-		public bool isTrigger;
 		// the collider is the sphere of this radius around its transform's position
 		public float radius = 0.5f;
 	}
@@ -178,7 +170,6 @@ namespace UnityEngine
 	{
 		public Collider collider;
 		public Vector3 point;
-		public float distance;
 		public Transform transform { get { return collider == null ? null : collider.transform; } }
 	}
 
@@ -187,16 +178,14 @@ namespace UnityEngine
 		public static Vector3 gravity = new Vector3(0, -9.81f, 0);
 		public const int DefaultRaycastLayers = ~(1 << 2);
 
-		public static bool Raycast(Ray ray, out RaycastHit hitInfo) { return Raycast(ray, out hitInfo, Mathf.Infinity, DefaultRaycastLayers); }
-		public static bool Raycast(Ray ray, out RaycastHit hitInfo, float distance) { return Raycast(ray, out hitInfo, distance, DefaultRaycastLayers); }
-		public static bool Raycast(Ray ray, out RaycastHit hitInfo, float distance, int layerMask)
+		public static bool Raycast(Ray ray, out RaycastHit hitInfo)
 		{
 			hitInfo = new RaycastHit();
-			float best = distance;
+			float best = Mathf.Infinity;
 			bool hit = false;
 			foreach (Collider c in (Collider[])Object.FindObjectsOfType(typeof(Collider)))
 			{
-				if (!c.enabled || (layerMask & (1 << c.gameObject.layer)) == 0) continue;
+				if (!c.enabled || (DefaultRaycastLayers & (1 << c.gameObject.layer)) == 0) continue;
 				Vector3 s = Vector3.Scale(c.transform.lossyScale, Vector3.one);
 				float r = c.radius * Mathf.Max(Mathf.Abs(s.x), Mathf.Max(Mathf.Abs(s.y), Mathf.Abs(s.z)));
 				Vector3 oc = ray.origin - c.transform.position;
@@ -209,26 +198,18 @@ namespace UnityEngine
 				best = t;
 				hit = true;
 				hitInfo.collider = c;
-				hitInfo.distance = t;
 				hitInfo.point = ray.GetPoint(t);
 			}
 			return hit;
-		}
-		public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float distance)
-		{
-			return Raycast(new Ray(origin, direction), out hitInfo, distance);
 		}
 	}
 
 	public class Camera : Behaviour
 	{
 		public float fieldOfView = 60f;
-		public float nearClipPlane = 0.3f, farClipPlane = 1000f;
 		public int cullingMask = -1;
 		public float depth;
-		public bool orthographic;
 		public float orthographicSize = 5f;
-		public Color backgroundColor;
 
 		public static Camera main
 		{
@@ -264,23 +245,20 @@ namespace UnityEngine
 	public class AudioSource : Behaviour
 	{
 		public float volume = 1f, pitch = 1f;
-		public bool loop, mute, playOnAwake = true;
 		public bool isPlaying { get; private set; }
 		public void Play() { isPlaying = true; }
 		public void Stop() { isPlaying = false; }
-		public void Pause() { isPlaying = false; }
 	}
 
 	public class AnimationState
 	{
 		public string name;
-		public float speed = 1f, time, weight;
+		public float speed = 1f;
 	}
 
 	public class Animation : Behaviour
 	{
 		private readonly Dictionary<string, AnimationState> states = new Dictionary<string, AnimationState>();
-		public bool playAutomatically = true;
 		public string playing { get; private set; }
 
 		// a clip of that name (the host's placeholder animation holds whatever clip is asked for)
@@ -293,10 +271,7 @@ namespace UnityEngine
 				return s;
 			}
 		}
-		public bool Play() { playing = "default"; return true; }
 		public bool Play(string clip) { playing = clip; return true; }
-		public void Stop() { playing = null; }
-		public bool isPlaying { get { return playing != null; } }
 	}
 
 	public class ParticleSystem : Component
@@ -322,6 +297,5 @@ namespace UnityEngine
 	public class LensFlare : Behaviour
 	{
 		public float brightness = 1f;
-		public Color color = Color.white;
 	}
 }

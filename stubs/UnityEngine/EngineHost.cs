@@ -54,16 +54,6 @@ namespace UnityEngine
 			return objects.FindAll(go => !go.destroyed && !go.IsAsset);
 		}
 
-		internal static Type FindType(string name)
-		{
-			foreach (Assembly a in AppDomain.CurrentDomain.GetAssemblies())
-			{
-				Type t = a.GetType(name);
-				if (t != null) return t;
-			}
-			return null;
-		}
-
 		// makes a prefab: an object outside the scene, that runs nothing until it is instantiated
 		public static GameObject NewPrefab(string name)
 		{

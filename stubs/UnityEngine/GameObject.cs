@@ -59,7 +59,6 @@ namespace UnityEngine
 				}
 			}
 		}
-		public bool activeSelf { get { return activeFlag; } }
 		internal void SetActiveFlag(bool value) { activeFlag = value; }
 
 		public void SetActiveRecursively(bool state)
@@ -91,7 +90,6 @@ namespace UnityEngine
 			return c;
 		}
 		public T AddComponent<T>() where T : Component { return (T)AddComponent(typeof(T)); }
-		public Component AddComponent(string className) { return AddComponent(EngineHost.FindType(className)); }
 
 		public Component GetComponent(Type type)
 		{
@@ -106,13 +104,6 @@ namespace UnityEngine
 			foreach (Component c in components)
 				if (!c.destroyed && (c.GetType().Name == type || c.GetType().FullName == type)) return c;
 			return null;
-		}
-		public Component[] GetComponents(Type type)
-		{
-			List<Component> found = new List<Component>();
-			foreach (Component c in components)
-				if (!c.destroyed && type.IsInstanceOfType(c)) found.Add(c);
-			return found.ToArray();
 		}
 
 		public T[] GetComponentsInChildren<T>() where T : Component { return GetComponentsInChildren<T>(false); }
@@ -130,18 +121,6 @@ namespace UnityEngine
 			foreach (Transform child in transformComponent.ChildList())
 				child.gameObject.CollectInChildren(found, includeInactive);
 		}
-		public Component[] GetComponentsInChildren(Type type) { return GetComponentsInChildren(type, false); }
-		public Component[] GetComponentsInChildren(Type type, bool includeInactive)
-		{
-			List<Component> all = new List<Component>();
-			CollectInChildren(all, includeInactive);
-			return all.FindAll(type.IsInstanceOfType).ToArray();
-		}
-		public T GetComponentInChildren<T>() where T : Component
-		{
-			T[] all = GetComponentsInChildren<T>();
-			return all.Length > 0 ? all[0] : null;
-		}
 
 		public Renderer renderer { get { return GetComponent<Renderer>(); } }
 		public Rigidbody rigidbody { get { return GetComponent<Rigidbody>(); } }
@@ -154,7 +133,6 @@ namespace UnityEngine
 
 		public void SendMessage(string methodName) { SendMessage(methodName, null, SendMessageOptions.RequireReceiver); }
 		public void SendMessage(string methodName, object value) { SendMessage(methodName, value, SendMessageOptions.RequireReceiver); }
-		public void SendMessage(string methodName, SendMessageOptions options) { SendMessage(methodName, null, options); }
 		public void SendMessage(string methodName, object value, SendMessageOptions options)
 		{
 			bool found = false;
@@ -163,19 +141,6 @@ namespace UnityEngine
 			if (!found && options == SendMessageOptions.RequireReceiver)
 				Debug.LogError("SendMessage " + methodName + " has no receiver!");
 		}
-
-		public void BroadcastMessage(string methodName) { BroadcastMessage(methodName, null, SendMessageOptions.RequireReceiver); }
-		public void BroadcastMessage(string methodName, object value) { BroadcastMessage(methodName, value, SendMessageOptions.RequireReceiver); }
-		public void BroadcastMessage(string methodName, SendMessageOptions options) { BroadcastMessage(methodName, null, options); }
-		public void BroadcastMessage(string methodName, object value, SendMessageOptions options)
-		{
-			if (!activeFlag) return;
-			SendMessage(methodName, value, SendMessageOptions.DontRequireReceiver);
-			foreach (Transform child in transformComponent.ChildList())
-				child.gameObject.BroadcastMessage(methodName, value, SendMessageOptions.DontRequireReceiver);
-		}
-
-		public bool CompareTag(string t) { return tag == t; }
 
 		public static GameObject Find(string name)
 		{
@@ -189,18 +154,6 @@ namespace UnityEngine
 				if (t != null && t.gameObject.activeFlag) return t.gameObject;
 			}
 			return null;
-		}
-
-		public static GameObject FindWithTag(string tag)
-		{
-			foreach (GameObject go in EngineHost.SceneObjects())
-				if (go.activeFlag && go.tag == tag) return go;
-			return null;
-		}
-		public static GameObject FindGameObjectWithTag(string tag) { return FindWithTag(tag); }
-		public static GameObject[] FindGameObjectsWithTag(string tag)
-		{
-			return EngineHost.SceneObjects().FindAll(go => go.activeFlag && go.tag == tag).ToArray();
 		}
 
 		internal override void DestroyNow()

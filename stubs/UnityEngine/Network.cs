@@ -15,13 +15,7 @@ namespace UnityEngine
 {
 	public enum RPCMode { Server = 0, Others = 1, OthersBuffered = 5, All = 2, AllBuffered = 6 }
 
-	public enum NetworkConnectionError
-	{
-		NoError = 0, RSAPublicKeyMismatch = 21, InvalidPassword = 23, ConnectionFailed = 15, TooManyConnectedPlayers = 18,
-		ConnectionBanned = 22, AlreadyConnectedToServer = 16, AlreadyConnectedToAnotherServer = -1, CreateSocketOrThreadFailure = -2,
-		IncorrectParameters = -3, EmptyConnectTarget = -4, InternalDirectConnectFailed = -5, NATTargetNotConnected = 69,
-		NATTargetConnectionLost = 71, NATPunchthroughFailed = 73
-	}
+	public enum NetworkConnectionError { NoError = 0, ConnectionFailed = 15, TooManyConnectedPlayers = 18, AlreadyConnectedToServer = 16, EmptyConnectTarget = -4 }
 
 	public enum NetworkDisconnection { LostConnection = 20, Disconnected = 19 }
 
@@ -29,7 +23,7 @@ namespace UnityEngine
 
 	public enum ConnectionTesterStatus
 	{
-		Error = -2, Undetermined = -1, PrivateIPNoNATPunchthrough = 0, PrivateIPHasNATPunchThrough = 1, PublicIPIsConnectable = 2,
+		Error = -2, Undetermined = -1, PublicIPIsConnectable = 2,
 		PublicIPPortBlocked = 3, PublicIPNoServerStarted = 4, LimitedNATPunchthroughPortRestricted = 5,
 		LimitedNATPunchthroughSymmetric = 6, NATpunchthroughFullCone = 7, NATpunchthroughAddressRestrictedCone = 8
 	}
@@ -40,8 +34,6 @@ namespace UnityEngine
 	{
 		internal int index;
 		internal NetworkPlayer(int index) { this.index = index; }
-		public string ipAddress { get { return "127.0.0.1"; } }
-		public int port { get { return Network.listenPort; } }
 		public static bool operator ==(NetworkPlayer a, NetworkPlayer b) { return a.index == b.index; }
 		public static bool operator !=(NetworkPlayer a, NetworkPlayer b) { return a.index != b.index; }
 		public override bool Equals(object o) { return o is NetworkPlayer && ((NetworkPlayer)o).index == index; }
@@ -54,25 +46,20 @@ namespace UnityEngine
 		internal int id;
 		public NetworkPlayer owner;
 		public bool isMine { get { return owner == Network.player; } }
-		public override string ToString() { return "AllocatedID: " + id; }
 	}
 
 	public struct NetworkMessageInfo
 	{
 		public NetworkPlayer sender;
-		public double timestamp;
 		public NetworkView networkView;
 	}
 
 	public class HostData
 	{
-		public bool useNat;
-		public string gameType = "", gameName = "", comment = "";
+		public string gameType = "", gameName = "";
 		public int connectedPlayers = 1, playerLimit = 4;
 		public string[] ip = new string[] { "127.0.0.1" };
 		public int port;
-		public bool passwordProtected;
-		public string guid = "";
 	}
 
 	// one RPC that was sent to other peers (stand-in only)
@@ -97,7 +84,6 @@ namespace UnityEngine
 		private readonly List<object> values = new List<object>();
 		private int read;
 		public bool isWriting { get; internal set; }
-		public bool isReading { get { return !isWriting; } }
 
 		public BitStream() { isWriting = true; }
 
@@ -108,13 +94,6 @@ namespace UnityEngine
 		}
 		public void Serialize(ref bool value) { Pass(ref value); }
 		public void Serialize(ref int value) { Pass(ref value); }
-		public void Serialize(ref float value) { Pass(ref value); }
-		public void Serialize(ref short value) { Pass(ref value); }
-		public void Serialize(ref char value) { Pass(ref value); }
-		public void Serialize(ref Vector3 value) { Pass(ref value); }
-		public void Serialize(ref Quaternion value) { Pass(ref value); }
-		public void Serialize(ref NetworkPlayer value) { Pass(ref value); }
-		public void Serialize(ref NetworkViewID value) { Pass(ref value); }
 
 		// the written values, now to be read (stand-in only: what the other peer receives)
 		public BitStream Received()
@@ -132,9 +111,7 @@ namespace UnityEngine
 		internal NetworkViewID id = new NetworkViewID { id = nextViewId++ };
 		public Component observed;
 		public NetworkStateSynchronization stateSynchronization = NetworkStateSynchronization.ReliableDeltaCompressed;
-		public int group;
 
-		public NetworkViewID viewID { get { return id; } set { id = value; } }
 		public NetworkPlayer owner { get { return id.owner; } }
 		public bool isMine { get { return id.isMine; } }
 
@@ -213,9 +190,7 @@ namespace UnityEngine
 		public static NetworkPlayer player { get; private set; }
 		public static bool isServer { get; private set; }
 		public static bool isClient { get; private set; }
-		public static bool isMessageQueueRunning = true;
 		public static int maxConnections { get; private set; }
-		public static NetworkPlayer[] connections { get { return peers.ToArray(); } }
 
 		internal static void Reset()
 		{
@@ -283,8 +258,7 @@ namespace UnityEngine
 			return NetworkConnectionError.NoError;
 		}
 
-		public static void Disconnect() { Disconnect(200); }
-		public static void Disconnect(int timeout)
+		public static void Disconnect()
 		{
 			if (!isServer && !isClient) return;
 			EngineHost.Broadcast("OnDisconnectedFromServer", NetworkDisconnection.Disconnected);
@@ -313,11 +287,8 @@ namespace UnityEngine
 				if (v.owner == p) Object.Destroy(v.gameObject);
 		}
 
-		public static void Destroy(GameObject go) { Object.Destroy(go); }
-
 		public static bool HavePublicAddress() { return true; }
 		public static ConnectionTesterStatus TestConnection() { return ConnectionTesterStatus.PublicIPIsConnectable; }
-		public static ConnectionTesterStatus TestConnection(bool forceTest) { return TestConnection(); }
 		public static ConnectionTesterStatus TestConnectionNAT() { return ConnectionTesterStatus.PublicIPIsConnectable; }
 
 		// stand-in only: another peer connects to this server
@@ -355,11 +326,8 @@ namespace UnityEngine
 	{
 		internal static readonly List<HostData> hosts = new List<HostData>();
 		internal static readonly List<HostData> received = new List<HostData>();
-		public static string ipAddress = "127.0.0.1";
-		public static int port = 23466;
 
-		public static void RegisterHost(string gameType, string gameName) { RegisterHost(gameType, gameName, ""); }
-		public static void RegisterHost(string gameType, string gameName, string comment)
+		public static void RegisterHost(string gameType, string gameName)
 		{
 			if (!Network.isServer)
 			{
@@ -367,7 +335,7 @@ namespace UnityEngine
 				return;
 			}
 			hosts.RemoveAll(h => h.port == Network.listenPort);
-			AddHost(new HostData { gameType = gameType, gameName = gameName, comment = comment, port = Network.listenPort, playerLimit = Network.maxConnections + 1 });
+			AddHost(new HostData { gameType = gameType, gameName = gameName, port = Network.listenPort, playerLimit = Network.maxConnections + 1 });
 			Network.Queue("OnMasterServerEvent", MasterServerEvent.RegistrationSucceeded);
 		}
 

@@ -20,11 +20,5 @@ namespace UnityEngine
 			EngineHost.RegisterPrefab(path, placeholder);
 			return placeholder;
 		}
-
-		public static Object Load(string path, Type type)
-		{
-			Object o = Load(path);
-			return type.IsInstanceOfType(o) ? o : null;
-		}
 	}
 }

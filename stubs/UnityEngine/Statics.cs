@@ -33,7 +33,7 @@ namespace UnityEngine
 		}
 	}
 
-	public enum KeyCode { None, Escape, Return, Space, Backspace, Tab, Mouse0, Mouse1, Mouse2, LeftArrow, RightArrow, UpArrow, DownArrow }
+	public enum KeyCode { Escape }
 
 	public enum TouchPhase { Began, Moved, Stationary, Ended, Canceled }
 
@@ -84,9 +84,7 @@ namespace UnityEngine
 		public static bool GetMouseButton(int button) { return Held(now, MouseKey(button)); }
 		public static bool GetMouseButtonDown(int button) { return Held(now, MouseKey(button)) && !Held(before, MouseKey(button)); }
 		public static bool GetMouseButtonUp(int button) { return !Held(now, MouseKey(button)) && Held(before, MouseKey(button)); }
-		public static bool GetKey(KeyCode key) { return Held(now, key.ToString()); }
 		public static bool GetKeyDown(KeyCode key) { return Held(now, key.ToString()) && !Held(before, key.ToString()); }
-		public static bool GetKeyUp(KeyCode key) { return !Held(now, key.ToString()) && Held(before, key.ToString()); }
 
 		public static float GetAxis(string axisName)
 		{
@@ -96,7 +94,6 @@ namespace UnityEngine
 
 		public static Touch[] touches { get { return (Touch[])touchList.Clone(); } }
 		public static int touchCount { get { return touchList.Length; } }
-		public static Touch GetTouch(int index) { return touchList[index]; }
 	}
 
 	public enum RuntimePlatform { OSXEditor, OSXPlayer, WindowsPlayer, OSXWebPlayer, OSXDashboardPlayer, WindowsWebPlayer, WindowsEditor, IPhonePlayer, Android, LinuxPlayer }
@@ -108,7 +105,6 @@ namespace UnityEngine
 		public static bool isEditor { get { return false; } }
 		public static string loadedLevelName { get; private set; }
 		public static int loadedLevel { get; private set; }
-		public static bool isPlaying { get { return true; } }
 
 		internal static void Reset()
 		{
@@ -179,7 +175,6 @@ namespace UnityEngine
 	public static class Debug
 	{
 		public static void Log(object message) { Console.WriteLine(message); }
-		public static void LogWarning(object message) { Console.WriteLine("Warning: " + message); }
 		public static void LogError(object message) { Console.Error.WriteLine("Error: " + message); }
 		public static void LogException(Exception e) { Console.Error.WriteLine(e); }
 	}

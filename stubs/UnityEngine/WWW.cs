@@ -16,9 +16,6 @@ namespace UnityEngine
 		internal readonly List<Tuple<string, byte[], string, string>> files = new List<Tuple<string, byte[], string, string>>();
 
 		public void AddField(string fieldName, string value) { fields.Add(new KeyValuePair<string, string>(fieldName, value ?? "")); }
-		public void AddField(string fieldName, int i) { AddField(fieldName, i.ToString()); }
-		public void AddBinaryData(string fieldName, byte[] contents) { AddBinaryData(fieldName, contents, fieldName + ".dat", "application/octet-stream"); }
-		public void AddBinaryData(string fieldName, byte[] contents, string fileName) { AddBinaryData(fieldName, contents, fileName, "application/octet-stream"); }
 		public void AddBinaryData(string fieldName, byte[] contents, string fileName, string mimeType)
 		{
 			files.Add(Tuple.Create(fieldName, contents, fileName ?? fieldName + ".dat", mimeType ?? "application/octet-stream"));
@@ -91,8 +88,6 @@ namespace UnityEngine
 		public bool isDone { get { return task.IsCompleted; } }
 		public string error { get { return isDone ? failure : null; } }
 		public byte[] bytes { get { return isDone ? body : new byte[0]; } }
-		public string text { get { return Encoding.UTF8.GetString(bytes); } }
-		public float progress { get { return isDone ? 1f : 0f; } }
 		public void Dispose() { }
 
 		// Unity's escaping: UTF-8, a space as '+', every other character outside [A-Za-z0-9] as %xx
@@ -108,7 +103,5 @@ namespace UnityEngine
 			}
 			return b.ToString();
 		}
-
-		public static string UnEscapeURL(string s) { return Uri.UnescapeDataString(s.Replace('+', ' ')); }
 	}
 }
