@@ -129,9 +129,10 @@ public class MultiplayerTests : GameTest
 		return data;
 	}
 
-	// the state that view sent last arrives at another peer's copy
+	// a frame runs, and the state that view sent in it arrives at another peer's copy
 	static void Arrives(NetworkView from, CommonData at)
 	{
+		EngineHost.Frame();
 		at.networkView.ReceiveState(Network.sentStates.FindLast(s => s.view == from).stream);
 	}
 
@@ -147,7 +148,6 @@ public class MultiplayerTests : GameTest
 		EngineHost.Frames(2);
 		own = Peer();
 		own.networkView.Receive(server, "Setindex", Sent("Setindex").args);
-		EngineHost.Frame();
 		Arrives(own.networkView, data);
 		return data;
 	}
@@ -339,7 +339,6 @@ public class MultiplayerTests : GameTest
 
 		mine.voltas = 1;
 		own.Lap = 2;
-		EngineHost.Frame();
 		Arrives(own.networkView, bia);
 		EngineHost.Frames(2);
 		Assert.Equal(2, timer.position);
@@ -348,7 +347,6 @@ public class MultiplayerTests : GameTest
 
 		own.Lap = 5;
 		own.TotalTime = 0.001f;
-		EngineHost.Frame();
 		Arrives(own.networkView, bia);
 		EngineHost.Frames(2);
 		Assert.Equal(p, Sent("terminei").target);
