@@ -631,9 +631,9 @@ public class TrackEditor : MonoBehaviour
             Farol_freio_esq = GameObject.Find("freio_orient_esq");
             Farol_freio_esq.gameObject.SetActiveRecursively(false);
         }
-        if (GameObject.Find("freio_orient_esq"))
+        if (GameObject.Find("freio_orient_dir"))
         {
-            Farol_freio_dir = GameObject.Find("freio_orient_esq");
+            Farol_freio_dir = GameObject.Find("freio_orient_dir");
             Farol_freio_dir.gameObject.SetActiveRecursively(false);
         }
     }
@@ -1012,7 +1012,8 @@ public class TrackEditor : MonoBehaviour
 		var Pistanomes = PlayerPrefsX.GetStringArray("pistaNomes", String.Empty, 0);
 
         length = Array.IndexOf(Pistanomes, Pistanome);
-        // A new name is appended at the end of the list, so the list is in save order.
+        // A new name is appended at the end of the list, and a saved one moves there, so the list
+        // is in save order.
         if (length < 0)
         {
             string[] updatedNames = new string[Pistanomes.Length + 1];
@@ -1024,7 +1025,8 @@ public class TrackEditor : MonoBehaviour
         {
             for (var i = length; i < Pistanomes.Length-1; i++)
                 Pistanomes[i] = Pistanomes[i+1];
-            Pistanomes[length] = Pistanome;
+            Pistanomes[Pistanomes.Length-1] = Pistanome;
+            PlayerPrefsX.SetStringArray("pistaNomes", Pistanomes);
         }
 
 		SendStatistics.send("Editor_SaveTrack");
