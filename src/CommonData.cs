@@ -298,7 +298,7 @@ public class CommonData : MonoBehaviour, System.IComparable {
 	        if (other.Lap == Lap && other.WaysPassed ==  WaysPassed && other.distancia == distancia)
 	            return 0;
 		}
-     	return -1;
+     	return 0;
 	}
 
 }

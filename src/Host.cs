@@ -13,20 +13,22 @@ public class Host: System.IComparable
 	}
 
 	/// <summary>
-	/// Finished pings sort ahead, lower time first. Any comparison with an unfinished ping gives
-	/// -1.
+	/// Finished pings sort ahead, lower time first; unfinished ones follow, equal among
+	/// themselves.
 	/// </summary>
 	public int CompareTo(System.Object obj) 
 	{		
        Host outro = (Host) obj;
 		if (outro.ping.isDone )
 		{
+			if (!ping.isDone)
+				return 1;
 			if ( outro.ping.time > ping.time)
 				return -1;
-			return 1;
+			return outro.ping.time < ping.time ? 1 : 0;
 		}
 		
-		return  -1;
+		return ping.isDone ? -1 : 0;
 	}
 
 

@@ -174,6 +174,9 @@ public class Instanciador : MonoBehaviour {
 				
 				for(int i = 0; i <ingamecars.Length; i++)
 				{	
+					// Quick play leaves the rival slots unset.
+					if(ingamecars[i] == null)
+						continue;
 					// Kinematic bodies ignore physics, so the cars stay on the podium spots they
 					// are moved to.
 					ingamecars[i].rigidbody.isKinematic = true;
@@ -182,7 +185,7 @@ public class Instanciador : MonoBehaviour {
 					{
 						// After sorting, OficialT is in race order, so the car's index j there is
 						// its finishing place and picks its podium spot.
-						if(ingamecars[i].GetInstanceID() == OficialT[j].Whois().GetInstanceID())
+						if(OficialT[j] != null && ingamecars[i].GetInstanceID() == OficialT[j].Whois().GetInstanceID())
 						{
 							ingamecars[i].transform.position = SpotPosition[j].position;
 							// Every car takes the first spot's rotation, so the whole podium faces

@@ -89,7 +89,8 @@ public class OficialTimer : MonoBehaviour , IComparable{
 	}
 	/// <summary>
 	/// Order: finished cars first, by lowest TotalTime. Then unfinished cars by more laps, then
-	/// more waypoints passed, then greater distancia. A null argument sorts after this car.
+	/// more waypoints passed, then smaller distancia. A null argument sorts after this car, and
+	/// cars that rank the same (the car itself included) compare equal.
 	/// </summary>
 	public int CompareTo(System.Object obj) {
         if (obj == null) return -1;
@@ -133,8 +134,7 @@ public class OficialTimer : MonoBehaviour , IComparable{
       
         }
         
-        // Also reached when two finished cars have equal TotalTime. Each then reports itself as
-        // first, so the order between them is not consistent.
-        return -1;
+        // Reached when two finished cars have equal TotalTime.
+        return 0;
 	}
 }

@@ -45,6 +45,12 @@ public class PlayerPrefsManager : MonoBehaviour {
     
     // Use this for initialization
     void Awake () {
+        // A scene loaded again brings a second manager. The first one already decrypted the
+        // values and encrypts them on quit, so the newcomer goes.
+        if (FindObjectsOfType(typeof(PlayerPrefsManager)).Length > 1) {
+            Destroy(this);
+            return;
+        }
         DontDestroyOnLoad(this.transform.gameObject);
       
         // safe_mode 1 means the listed keys were stored encrypted on the last quit. Decryption

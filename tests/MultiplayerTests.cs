@@ -240,6 +240,14 @@ public class MultiplayerTests : GameTest
 		Press(net, "Conect");
 		Assert.True(Network.isClient);
 		Assert.Equal(2, hosts[2].connectedPlayers);
+
+		// two hosts as fast as each other keep their rows from frame to frame
+		Press(net, "Disconect");
+		Ping.Latency["10.0.0.1"] = 90;
+		Press(net, "Joine");
+		string[] rows = { net.Listserver.GetItem(0).Text, net.Listserver.GetItem(1).Text };
+		EngineHost.Frame();
+		Assert.Equal(rows, new[] { net.Listserver.GetItem(0).Text, net.Listserver.GetItem(1).Text });
 	}
 
 	[Fact]
