@@ -486,7 +486,8 @@ public class Community : MonoBehaviour {
 
 	/// <summary>
 	/// Moves one page of 3 tracks. When the offset crosses a 30-track boundary, the next batch is
-	/// fetched and redrawn after it arrives. Otherwise the cached batch is redrawn.
+	/// fetched and redrawn after it arrives (at once in Downloaded mode). Otherwise the cached
+	/// batch is redrawn.
 	/// </summary>
 	void Next(){
 		
@@ -510,9 +511,10 @@ public class Community : MonoBehaviour {
             if (searchMode != SearchMode.Downloaded) {
                 manager.RequestListTrack(trackinfoCache.Length.ToString(), pagcontrol.ToString(), oQueListar, MainScript.PLATFORM, MainScript.VERSION);
             } else {
-                // RequestTracksFromPlayerPrefs does not redraw, so a batch change in Downloaded
-                // mode is followed by no menu refresh here.
+                // RequestTracksFromPlayerPrefs does not redraw, so the batch is drawn here.
                 RequestTracksFromPlayerPrefs();
+                FillPistasMenu();
+                FillPanelTrack0();
             }
 		} else {            
             FillPistasMenu();
@@ -542,6 +544,8 @@ public class Community : MonoBehaviour {
                 manager.RequestListTrack(trackinfoCache.Length.ToString(), pagcontrol.ToString(), oQueListar, MainScript.PLATFORM, MainScript.VERSION);
             } else {
                 RequestTracksFromPlayerPrefs();
+                FillPistasMenu();
+                FillPanelTrack0();
             }
 		} else {            
             FillPistasMenu();

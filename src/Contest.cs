@@ -59,6 +59,7 @@ public class Contest : MonoBehaviour
     /// </summary>
     private int ratedserver = 1;
     private int ratedserverAnterior = 0;
+    private int trackRatedAnterior;
 
     public UIButton BotaoFundoNeutro; //Area neutra - Background do Popup
 
@@ -411,10 +412,11 @@ public class Contest : MonoBehaviour
                 // Buttons 0 to 4 map to ratings 1 to 5.
                 ratedserver = x + 1;
                 // Update polls this every frame while the button stays ACTIVE. Comparing against
-                // the last sent rating keeps the same rating from being sent again.
-                if (ratedserverAnterior != ratedserver)
+                // the last sent rating and its track keeps the same rating from being sent again.
+                if (ratedserverAnterior != ratedserver || trackRatedAnterior != TrackAtualID)
                 {
                     ratedserverAnterior = ratedserver;
+                    trackRatedAnterior = TrackAtualID;
                     RatedOK();
                 }
             }
@@ -933,6 +935,17 @@ public class Contest : MonoBehaviour
             idInserted[x] = trackinfo[x].TrackID;
         }
 
+        // A pick must find a track whose ID was not recorded. Swaps keep such a track in the
+        // list, so one look before the shuffle tells whether any pick can succeed.
+        bool outraPista = false;
+        for (int x = 0; x < pistasAvailable; x++)
+        {
+            if (System.Array.IndexOf(idInserted, trackinfo[x].TrackID) < 0)
+                outraPista = true;
+        }
+        if (!outraPista)
+            return;
+
         for (int x = 0; x < qtdInserted; x++)
         {
             int idxZERO = -1;
@@ -940,13 +953,12 @@ public class Contest : MonoBehaviour
 
             do
             {
-                // Unity's integer Random.Range excludes its maximum. The pick is therefore 0 to
-                // pistasAvailable - 2, and the last received track is never swapped forward.
-                idxZERO = UnityEngine.Random.Range(0, pistasAvailable - 1);
+                // Unity's integer Random.Range excludes its maximum, so the pick is any received
+                // track from 0 to pistasAvailable - 1.
+                idxZERO = UnityEngine.Random.Range(0, pistasAvailable);
 
                 // A pick is retried while its TrackID matches one of the IDs that started in the
-                // first slots. With too few distinct tracks, this loop has nothing else to pick
-                // and keeps retrying.
+                // first slots.
                 for (y = 0; y < idInserted.Length; y++)
                 {
                     if (idInserted[y] == trackinfo[idxZERO].TrackID)

@@ -3,7 +3,7 @@ using System.Collections;
 
 public class LeaderboardManager {
 	
-	private const string LEADERBOARD_URL 	= "http://www.racing-scores.example/games/htr/leaderboard/smLeaderboard_htr_plus_pc_mac.php";
+	private const string LEADERBOARD_URL 	= "https://www.racing-scores.example/games/htr/leaderboard/smLeaderboard_htr_plus_pc_mac.php";
 	
 	public enum SMStates {
 		INITIAL,

@@ -5,7 +5,7 @@ public class NetworkRecords : MonoBehaviour {
 	private bool sent;
 	private WWWManager manager;
 	private string hashStr = "HASH_SECRET_PLACEHOLDER";
-	private string addScoreURL = "http://www.games.example/games/htr/leaderboard/addscore_htr_plus.php";
+	private string addScoreURL = "https://www.games.example/games/htr/leaderboard/addscore_htr_plus.php";
 	public static string idCustomTrack;
 	public static string versionCustomTrack;
 	public GameObject sendRecordBtn;

@@ -135,6 +135,7 @@ public class PistasPlayers : MonoBehaviour {
 	private string estrelaRateEstado;
 	public UIButton botaoNeutro;
 	private int ratedserverAnterior = 0;
+	private int trackRatedAnterior;
 	private bool overBoxRated = false;
 	public GameObject botaoDelete;
 	public GameObject botaoRace;
@@ -335,11 +336,12 @@ public class PistasPlayers : MonoBehaviour {
 			{
 				// Button index 0..4 becomes the rating 1..5 sent to the server.
 				ratedserver = i+1;
-				// The rating is sent only when it differs from the last one sent. Clicking the
-				// same star every frame while it is active therefore does not resend.
-				if(ratedserverAnterior != ratedserver)
+				// The rating is sent only when it or its track differs from the last one sent.
+				// Clicking the same star every frame while it is active therefore does not resend.
+				if(ratedserverAnterior != ratedserver || trackRatedAnterior != TrackAtualID)
 				{
 					ratedserverAnterior = ratedserver;
+					trackRatedAnterior = TrackAtualID;
 					RatedOK();
 				}
 				overBoxRated = true;
@@ -1322,9 +1324,7 @@ private void resetaPistaPosicaoZero()
 							}
 					numeroDownloads.Text = PistasDownload[pagDownload+idx].TotalDownloads;
 		    		bestLap.Text = HTRUtils.FmtTime(PistasDownload[pagDownload+idx].BestLap).ToString();
-					// The id comes from the online buffer even though the rest of the fields come
-					// from PistasDownload.
-					TrackAtualID = trackinfo[(curPag%trackinfo.Length)+idx].TrackID;
+					TrackAtualID = PistasDownload[pagDownload+idx].TrackID;
 					DetailsPista = true;
 					PistasCamera.enabled = false;
 						
@@ -1450,10 +1450,10 @@ private void resetaPistaPosicaoZero()
 		if(!telaDownloaded)
 		{
 			// Before any tile is hovered, TrackAtualID may not point at a visible track, so the
-			// first slot is used.
+			// first track of the shown page is used.
 			if(!selecionadoPrimeiraVez)
 			{
-				TrackAtualID = trackinfo[0].TrackID;
+				TrackAtualID = trackinfo[curPag % trackinfo.Length].TrackID;
 			}
 			string TrackDeletedID = string.Empty;
 			
@@ -1517,14 +1517,13 @@ private void resetaPistaPosicaoZero()
 			
 			if(PistasDownload.Count > 0)
 			{
-				TrackAtualID = PistasDownload[0].TrackID;
+				TrackAtualID = PistasDownload[pagDownload].TrackID;
 	            numeroPistaSelecionada = 0;
-                // After a deletion, the highlight shows the first track of the current offset,
-                // while the id and download count come from index 0.
+                // After a deletion, the highlight shows the first track of the current offset.
                 bestLap.Text = HTRUtils.FmtTime(PistasDownload[pagDownload].BestLap).ToString();
 				nomeDaPista.Text = PistasDownload[pagDownload].TrackName.ToString();
 				nomeCriador.Text = PistasDownload[pagDownload].Username.ToString();
-				numeroDownloads.Text = PistasDownload[0].TotalDownloads;
+				numeroDownloads.Text = PistasDownload[pagDownload].TotalDownloads;
 				// preenche os dados da pista
 				for (int i = 0; i < estrelasPistas.Length; i++)
 				{

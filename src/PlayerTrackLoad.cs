@@ -422,8 +422,9 @@ public class PlayerTrackLoad : MonoBehaviour
 					this.transform.rotation = rotatione;
 					
 				}
-				// Positions are recorded even when a pecas slot is empty, in which case
-				// pecascolocadas[i] is read without having been instantiated here.
+				// A piece that an empty pecas slot left unbuilt is skipped.
+				if(!pecascolocadas[i])
+					continue;
 				posicaoX.Add (pecascolocadas[i].transform.position.x);
 				posicaoZ.Add (pecascolocadas[i].transform.position.z);
 				pecascolocadas[i].transform.parent = Paidetodos.transform;
@@ -482,20 +483,19 @@ public class PlayerTrackLoad : MonoBehaviour
 			posicaoZ.Clear();
         }
         /// <summary>
-        /// Saves and loads by the name of Pistas[0], not the selected track, and fails when Pistas
-        /// is empty.
+        /// Saves and loads by the name of the selected track, and fails when Pistas is empty.
         /// </summary>
         void GravaPistaF()
         {
 			GravaPista = false;
-			PlayerPrefsX.SetIntArray( Pistas[0].TrackName, pistavec);
+			PlayerPrefsX.SetIntArray( Pistas[numerodapista].TrackName, pistavec);
         }
         void CarregaPistaF()
         {
         	CarregaPista = false;
-			if(PlayerPrefs.HasKey(Pistas[0].TrackName))
+			if(PlayerPrefs.HasKey(Pistas[numerodapista].TrackName))
 			{
-				pistavec =  PlayerPrefsX.GetIntArray(Pistas[0].TrackName);
+				pistavec =  PlayerPrefsX.GetIntArray(Pistas[numerodapista].TrackName);
 			}
         }
         /// <summary>
@@ -755,6 +755,9 @@ public class PlayerTrackLoad : MonoBehaviour
 				}
 				
 				if (state == ServerManager.SMStates.TRANSACTION_FINISHED_FAILED || state == ServerManager.SMStates.TRANSACTION_FINISHED_TIMEOUT) {
+						// A failed contest request or share ends the contest flow, so the next
+						// reply is taken as an ordinary share.
+						shareTrackContest = SMShareTrackContest.NONE;
 						MessageRequest.text = "AN ERROR OCCURRED WHILE CONNECTING.\nPLEASE TRY AGAIN LATER.";
 						MessageRequest.Commit ();
 						BotaoOK.SetActiveRecursively (true); 

@@ -6,17 +6,17 @@ using System.Collections.Generic;
 public class ShareTrackManager : ServerManager {
 		
 	// Server connection
-	private const string REQUEST_SHARE_TRACK_URL = "http://www.tracks-server.example/games/htr/user_tracks/add_track.php";
-	private const string REQUEST_LIST_TRACK_URL = "http://www.tracks-server.example/games/htr/user_tracks/list_track.php";
-	private const string REQUEST_LIST_TRACK_TO_CONTEST_URL = "http://www.tracks-server.example/games/htr/user_tracks/list_track_to_contest.php";
-	private const string REQUEST_RATE_TRACK_URL = "http://www.tracks-server.example/games/htr/user_tracks/rate_track.php";
-	private const string REQUEST_DOWNLOAD_TRACK_URL = "http://www.tracks-server.example/games/htr/user_tracks/download_track.php";
-	private const string REQUEST_GET_USER_TRACK_URL = "http://www.tracks-server.example/games/htr/user_tracks/get_track.php";
-	private const string REQUEST_GET_TRACK_IMAGE_URL = "http://www.tracks-server.example/games/htr/user_tracks/upload/";
-	private const string REQUEST_CHECK_UPDATE_TRACK_URL = "http://www.tracks-server.example/games/htr/user_tracks/check_update_track.php";
-	private const string REQUEST_SHARE_TRACK_CONTEST_RULES_URL = "http://www.tracks-server.example/games/htr/user_tracks/share_track_contest_rules.php";
-	private const string REQUEST_SHARE_TRACK_CONTEST_LIST_URL = "http://www.tracks-server.example/games/htr/user_tracks/share_track_contest_lists.php";
-	private const string REQUEST_SHARE_CONTEST_CHECK_TRACK_URL = "http://www.tracks-server.example/games/htr/user_tracks/share_track_contest_check_track.php";
+	private const string REQUEST_SHARE_TRACK_URL = "https://www.tracks-server.example/games/htr/user_tracks/add_track.php";
+	private const string REQUEST_LIST_TRACK_URL = "https://www.tracks-server.example/games/htr/user_tracks/list_track.php";
+	private const string REQUEST_LIST_TRACK_TO_CONTEST_URL = "https://www.tracks-server.example/games/htr/user_tracks/list_track_to_contest.php";
+	private const string REQUEST_RATE_TRACK_URL = "https://www.tracks-server.example/games/htr/user_tracks/rate_track.php";
+	private const string REQUEST_DOWNLOAD_TRACK_URL = "https://www.tracks-server.example/games/htr/user_tracks/download_track.php";
+	private const string REQUEST_GET_USER_TRACK_URL = "https://www.tracks-server.example/games/htr/user_tracks/get_track.php";
+	private const string REQUEST_GET_TRACK_IMAGE_URL = "https://www.tracks-server.example/games/htr/user_tracks/upload/";
+	private const string REQUEST_CHECK_UPDATE_TRACK_URL = "https://www.tracks-server.example/games/htr/user_tracks/check_update_track.php";
+	private const string REQUEST_SHARE_TRACK_CONTEST_RULES_URL = "https://www.tracks-server.example/games/htr/user_tracks/share_track_contest_rules.php";
+	private const string REQUEST_SHARE_TRACK_CONTEST_LIST_URL = "https://www.tracks-server.example/games/htr/user_tracks/share_track_contest_lists.php";
+	private const string REQUEST_SHARE_CONTEST_CHECK_TRACK_URL = "https://www.tracks-server.example/games/htr/user_tracks/share_track_contest_check_track.php";
 	
 	// Action fields included in the request
 	public static string FIELD_NAME = "name";
@@ -147,6 +147,7 @@ public class ShareTrackManager : ServerManager {
 			Debug.Log("not implemented");
 			break;
 		}
+		Destroy(tex1);
 		return ret;
 	}
 	

@@ -48,7 +48,7 @@ public class WWWManager {
 	
 	public void AddField(String field, String value) {
 		if (_form != null) {
-			_form.AddField(field, WWW.EscapeURL(value));
+			_form.AddField(field, value);
 		} else {
 			int q_pos = _url.IndexOf("?");
 			if (q_pos < 0) {

@@ -139,6 +139,19 @@ public class OnlineTests : GameTest
 		Assert.True(EngineHost.RunUntil(() => community.listTrackNamesLabel[0].shownText == "T0"));
 		Assert.Equal(new[] { "T0", "LONG BRIDGE", "SNAKE RUN" }, Labels(community.listTrackNamesLabel));
 		Assert.True(community.next.active && community.prev.active);
+
+		// the same edge among 33 downloaded tracks, whose batches are read from the saved list
+		for (int i = 0; i < 33; i++)
+			PlayerPrefsX.SetStringArray("trackInfo_" + (100 + i), new CustomTrackInfo { TrackID = 100 + i, TrackName = "D" + i, TrackDesign = "0,10" }.ToStringArray());
+		PlayerPrefsX.SetStringArray("pistaNomes_downloaded", '|', Enumerable.Range(100, 33).Select(i => i.ToString()).ToArray());
+		EditorScene.Press(community, "Downloaded");
+		for (int i = 0; i < 10; i++)
+			EditorScene.Press(community, "Next");
+		Assert.Equal(new[] { "D30", "D31", "D32" }, Labels(community.listTrackNamesLabel));
+		Assert.Equal("D30", community.trackNameLabel.Text);
+		EditorScene.Press(community, "Prev");
+		Assert.Equal(new[] { "D27", "D28", "D29" }, Labels(community.listTrackNamesLabel));
+		Assert.Equal("D27", community.trackNameLabel.Text);
 	}
 
 	[Fact]
@@ -210,12 +223,53 @@ public class OnlineTests : GameTest
 		EditorScene.Press(screen, "Next");
 		Assert.Equal(new[] { "3" }, PlayerPrefsX.GetStringArray("pistaNomes_downloaded", '|', "", 0));
 		Assert.Equal(new object[] { "31", 5 }, new object[] { Saved("trackInfo_3").TotalDownloads, Saved("trackInfo_3").PlayerRated });
+
+		// delete pressed on that page before pointing at a tile deletes the page's first track
+		PlayerPrefsX.SetStringArray("trackInfo_2", new CustomTrackInfo { TrackID = 2, TrackName = "DOUBLE LOOP" }.ToStringArray());
+		PlayerPrefsX.SetStringArray("pistaNomes_downloaded", '|', new[] { "3", "2" });
+		EditorScene.Press(screen, "DeleteTrack");
+		Assert.Null(Saved("trackInfo_2"));
+		Assert.Equal(new[] { "3" }, PlayerPrefsX.GetStringArray("pistaNomes_downloaded", '|', "", 0));
 	}
 
-	// the contest screen once the list is in; seed 1 has the shuffle leave the winner in the list's second slot
+	static void Stars(PistasPlayers screen, int star)
+	{
+		screen.ratedButton[star].SetControlState(UIButton.CONTROL_STATE.ACTIVE);
+		EngineHost.Frame();
+		screen.ratedButton[star].SetControlState(UIButton.CONTROL_STATE.NORMAL);
+	}
+
+	// five downloads: the second page shows the fourth and fifth, which the same stars rate and delete
+	// removes one after the other
+	[Fact]
+	public void TheDownloadedScreenRatesAndDeletesTheTrackItShows()
+	{
+		GameServer server = StartServer();
+		for (int id = 1; id <= 5; id++)
+			PlayerPrefsX.SetStringArray("trackInfo_" + id, new CustomTrackInfo { TrackID = id, TrackName = "D" + id, TrackDesign = "0,10" }.ToStringArray());
+		PlayerPrefsX.SetStringArray("pistaNomes_downloaded", '|', new[] { "1", "2", "3", "4", "5" });
+		PistasPlayers screen = PistasScreen();
+		Assert.True(EngineHost.RunUntil(() => screen.trackname[0].shownText == "LONG BRIDGE"));
+		EditorScene.Press(screen, "downloadPanel");
+		Stars(screen, 4);
+		EditorScene.Press(screen, "Next");
+		Assert.Equal("D4", screen.nomeDaPista.Text);
+		Stars(screen, 4);
+		Assert.True(EngineHost.RunUntil(() => server.Received("rate_track", "id").Length == 2));
+		Assert.Equal(new[] { "1", "4" }, server.Received("rate_track", "id"));
+		Assert.Equal(5, Saved("trackInfo_4").PlayerRated);
+
+		EditorScene.Press(screen, "DeleteTrack");
+		Assert.Equal(new[] { "1", "2", "3", "5" }, PlayerPrefsX.GetStringArray("pistaNomes_downloaded", '|', "", 0));
+		Assert.Equal("D5", screen.nomeDaPista.Text);
+		EditorScene.Press(screen, "DeleteTrack");
+		Assert.Equal(new[] { "1", "2", "3" }, PlayerPrefsX.GetStringArray("pistaNomes_downloaded", '|', "", 0));
+	}
+
+	// the contest screen once the list is in; seed 2 has the shuffle leave the winner in the list's second slot
 	static Contest ContestScene()
 	{
-		UnityEngine.Random.seed = 1;
+		UnityEngine.Random.seed = 2;
 		Contest contest = ContestScreen();
 		Assert.True(EngineHost.RunUntil(() => contest.trackNameWinner.Text != ""));
 		return contest;
@@ -243,6 +297,20 @@ public class OnlineTests : GameTest
 		Assert.Equal("Panel_Qualifiers", contest.panelManager.CurrentPanel.name);
 		Assert.Equal(3, strip.Distinct().Count());
 		Assert.Subset(new[] { "SPEEDWAY", "DOUBLE LOOP", "SNAKE RUN", "LONG BRIDGE" }.ToHashSet(), strip.ToHashSet());
+
+		// the shown qualifier gets the same four stars, and they are sent for it too
+		contest.ratedButton[3].SetControlState(UIButton.CONTROL_STATE.ACTIVE);
+		EngineHost.Frame();
+		contest.ratedButton[3].SetControlState(UIButton.CONTROL_STATE.NORMAL);
+		Assert.True(EngineHost.RunUntil(() => server.Received("rate_track", "rate").Length == 2));
+		Assert.Equal(contest.nomePistaDestaqueQualifiers.Text, server.Held(int.Parse(server.Received("rate_track", "id")[1])).name);
+
+		// a list of two tracks opens on its winner
+		EngineHost.Reset();
+		server.Held(1).contest = server.Held(2).contest = server.Held(4).contest = false;
+		contest = ContestScreen();
+		Assert.True(EngineHost.RunUntil(() => contest.trackNameWinner.Text != ""));
+		Assert.Equal("CHAMPION RING", contest.trackNameWinner.Text);
 	}
 
 	// the strip skips the winner: each tile shows, selects and downloads its own track

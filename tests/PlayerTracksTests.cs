@@ -292,6 +292,15 @@ public class PlayerTracksTests : GameTest
 		Assert.Equal(1, PlayerPrefs.GetInt(MainScript.KEY_PLAYER_EMAIL));
 		Assert.Equal("ana@example.com", PlayerPrefs.GetString("playerEmail"));
 		Assert.Equal("ana@example.com", MainScript.PlayerEmail);
+
+		// the contest request finds no server; a later plain share is sent once, as a plain share
+		Assert.True(EngineHost.RunUntil(() => tela.BotaoOK.active));
+		GameServer server = StartServer();
+		EditorScene.Press(tela, "ShareTrackAction");
+		Assert.True(EngineHost.RunUntil(() => tela.Pistas[0].IsShared));
+		EngineHost.Frames(30);
+		Assert.Single(server.Received("add_track", "action"));
+		Assert.Equal("CONGRATULATIONS! YOUR TRACK IS NOW SHARED!", tela.MessageRequest.text);
 	}
 
 	[Fact]

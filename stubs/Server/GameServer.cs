@@ -399,12 +399,12 @@ public class GameServer
 
 	// ---- HTTP ----
 
-	// Values come out with the transport decoding and the game's extra WWW.EscapeURL undone:
-	// the query once, a url-encoded body twice, multipart text parts once.
+	// Values come out with the transport decoding undone: the query and a url-encoded body once,
+	// multipart text parts as they are.
 	static Form ReadForm(HttpListenerRequest request, string query)
 	{
 		Form f = new Form();
-		AddPairs(f, query, 1);
+		AddPairs(f, query);
 		if (!request.HasEntityBody) return f;
 		byte[] body;
 		using (MemoryStream m = new MemoryStream())
@@ -428,24 +428,23 @@ public class GameServer
 				Match file = Regex.Match(headers, "filename=\"?([^\";\r\n]*)\"?");
 				if (!name.Success) continue;
 				if (file.Success) f.files[name.Groups[1].Value] = new KeyValuePair<string, byte[]>(file.Groups[1].Value, Encoding.Latin1.GetBytes(content));
-				else f.fields.Add(new KeyValuePair<string, string>(name.Groups[1].Value, Unescape(Encoding.UTF8.GetString(Encoding.Latin1.GetBytes(content)))));
+				else f.fields.Add(new KeyValuePair<string, string>(name.Groups[1].Value, Encoding.UTF8.GetString(Encoding.Latin1.GetBytes(content))));
 			}
 		}
 		else
 		{
-			AddPairs(f, Encoding.UTF8.GetString(body), 2);
+			AddPairs(f, Encoding.UTF8.GetString(body));
 		}
 		return f;
 	}
 
-	static void AddPairs(Form f, string text, int decodings)
+	static void AddPairs(Form f, string text)
 	{
 		foreach (string pair in text.Split(new[] { '&' }, StringSplitOptions.RemoveEmptyEntries))
 		{
 			int eq = pair.IndexOf('=');
 			string key = Unescape(eq < 0 ? pair : pair.Substring(0, eq));
-			string value = eq < 0 ? "" : pair.Substring(eq + 1);
-			for (int i = 0; i < decodings; i++) value = Unescape(value);
+			string value = eq < 0 ? "" : Unescape(pair.Substring(eq + 1));
 			f.fields.Add(new KeyValuePair<string, string>(key, value));
 		}
 	}
