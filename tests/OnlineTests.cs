@@ -38,6 +38,14 @@ public class OnlineTests : GameTest
 		return PlayerPrefs.HasKey(key) ? new CustomTrackInfo(PlayerPrefsX.GetStringArray(key)) : null;
 	}
 
+	// a button held down for one frame, as the rating stars are read
+	static void Press(UIButton button)
+	{
+		button.SetControlState(UIButton.CONTROL_STATE.ACTIVE);
+		EngineHost.Frame();
+		button.SetControlState(UIButton.CONTROL_STATE.NORMAL);
+	}
+
 	// the texts the labels show
 	static string[] Labels(tk2dTextMesh[] labels)
 	{
@@ -232,12 +240,6 @@ public class OnlineTests : GameTest
 		Assert.Equal(new[] { "3" }, PlayerPrefsX.GetStringArray("pistaNomes_downloaded", '|', "", 0));
 	}
 
-	static void Stars(PistasPlayers screen, int star)
-	{
-		screen.ratedButton[star].SetControlState(UIButton.CONTROL_STATE.ACTIVE);
-		EngineHost.Frame();
-		screen.ratedButton[star].SetControlState(UIButton.CONTROL_STATE.NORMAL);
-	}
 
 	// five downloads: the second page shows the fourth and fifth, which the same stars rate and delete
 	// removes one after the other
@@ -251,10 +253,10 @@ public class OnlineTests : GameTest
 		PistasPlayers screen = PistasScreen();
 		Assert.True(EngineHost.RunUntil(() => screen.trackname[0].shownText == "LONG BRIDGE"));
 		EditorScene.Press(screen, "downloadPanel");
-		Stars(screen, 4);
+		Press(screen.ratedButton[4]);
 		EditorScene.Press(screen, "Next");
 		Assert.Equal("D4", screen.nomeDaPista.Text);
-		Stars(screen, 4);
+		Press(screen.ratedButton[4]);
 		Assert.True(EngineHost.RunUntil(() => server.Received("rate_track", "id").Length == 2));
 		Assert.Equal(new[] { "1", "4" }, server.Received("rate_track", "id"));
 		Assert.Equal(5, Saved("trackInfo_4").PlayerRated);
@@ -283,9 +285,7 @@ public class OnlineTests : GameTest
 		Assert.Equal(new[] { "CHAMPION RING", "RACER3" }, new[] { contest.trackNameWinner.Text, contest.playerNameWinner.Text });
 		Assert.Equal("Panel_Winner", contest.panelManager.CurrentPanel.name);
 
-		contest.ratedButton[3].SetControlState(UIButton.CONTROL_STATE.ACTIVE);
-		EngineHost.Frame();
-		contest.ratedButton[3].SetControlState(UIButton.CONTROL_STATE.NORMAL);
+		Press(contest.ratedButton[3]);
 		EditorScene.Press(contest, "Downloaded");
 		Assert.True(EngineHost.RunUntil(() => server.Held(3).downloads == 31 && server.Held(3).Average == 4));
 		Assert.Equal("CHAMPION RING", Saved("trackInfo_3").TrackName);
@@ -299,9 +299,7 @@ public class OnlineTests : GameTest
 		Assert.Subset(new[] { "SPEEDWAY", "DOUBLE LOOP", "SNAKE RUN", "LONG BRIDGE" }.ToHashSet(), strip.ToHashSet());
 
 		// the shown qualifier gets the same four stars, and they are sent for it too
-		contest.ratedButton[3].SetControlState(UIButton.CONTROL_STATE.ACTIVE);
-		EngineHost.Frame();
-		contest.ratedButton[3].SetControlState(UIButton.CONTROL_STATE.NORMAL);
+		Press(contest.ratedButton[3]);
 		Assert.True(EngineHost.RunUntil(() => server.Received("rate_track", "rate").Length == 2));
 		Assert.Equal(contest.nomePistaDestaqueQualifiers.Text, server.Held(int.Parse(server.Received("rate_track", "id")[1])).name);
 
