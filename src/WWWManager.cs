@@ -40,8 +40,7 @@ public class WWWManager {
 	
 	public String GetContent() {
 		if (_connection != null) {
-			Encoding isoLatin1   = Encoding.UTF8;
-			return isoLatin1.GetString(_connection.bytes);
+			return Encoding.UTF8.GetString(_connection.bytes);
 		}
 		return null;
 	}
