@@ -102,8 +102,8 @@ public class ShareTrackManager : ServerManager {
 					if (py2 >= tex1.height) {
 						py2 = py;
 					}
-					float u = (float)(dx * xScale - px);
-					float v = (float)(dy * yScale - py);
+					float u = dx * xScale - px;
+					float v = dy * yScale - py;
 					float u1 = 1.0f-u;
 					float v1 = 1.0f-v;
 					
