@@ -232,8 +232,8 @@ public class Community : MonoBehaviour {
 
                 // Any numPages value is overwritten two lines below. The page count is derived
                 // from the total track count instead.
-                int.TryParse(((ListTrackMessageJSON)message).numPages, out totalPag);
-                int.TryParse(((ListTrackMessageJSON)message).totalTracks, out totalPistas);
+                int.TryParse(listTrackMessageJSON.numPages, out totalPag);
+                int.TryParse(listTrackMessageJSON.totalTracks, out totalPistas);
                 totalPag = totalPistas / pistasPorPag;
                                 
                 // Only the first pistasAvailable cache slots are refreshed. Stale entries past

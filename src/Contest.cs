@@ -528,8 +528,8 @@ public class Contest : MonoBehaviour
         if ((state == ServerManager.SMStates.TRANSACTION_FINISHED_OK) && (message is ListTrackMessageJSON))
         {
             ListTrackMessageJSON lt = (ListTrackMessageJSON)message;
-            int.TryParse(((ListTrackMessageJSON)message).numPages, out totalPag);
-            int.TryParse(((ListTrackMessageJSON)message).totalTracks, out totalPistas);
+            int.TryParse(lt.numPages, out totalPag);
+            int.TryParse(lt.totalTracks, out totalPistas);
 
             // Replaces the page count parsed just above with integer division. For example, 10
             // tracks / 3 per page gives 3 pages.

@@ -1592,9 +1592,9 @@ private void resetaPistaPosicaoZero()
 				
 				// Faz a transformação de classe para o sistema antigo
 				
-				int.TryParse(((ListTrackMessageJSON)message).numPages, out totalPag);
+				int.TryParse(jsonMessage.numPages, out totalPag);
 				
-				int.TryParse(((ListTrackMessageJSON)message).totalTracks,out totalPistas);
+				int.TryParse(jsonMessage.totalTracks,out totalPistas);
 				
 				totalPag = totalPistas/pistasPorPag;
 				
