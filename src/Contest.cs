@@ -541,18 +541,18 @@ public class Contest : MonoBehaviour
             // count asked for in inicializaTrackInfo.
             for (int x = 0; x < pistasAvailable; x++)
             {
-                TrackInfo random = (TrackInfo)lt.listTracks[x];
-                trackinfo[x].TrackName = random.name;
-                trackinfo[x].Username = random.createdBy;
+                TrackInfo track = (TrackInfo)lt.listTracks[x];
+                trackinfo[x].TrackName = track.name;
+                trackinfo[x].Username = track.createdBy;
                 // int.Parse throws on a non-numeric server field, and that stops the filling of
                 // the remaining tracks.
-                trackinfo[x].TrackID = int.Parse(random.idUserTrack);
-                trackinfo[x].TotalDownloads = random.downloaded;
-                trackinfo[x].TrackDesign = random.content;
-                trackinfo[x].RateAverage = int.Parse(random.ratingAverage);
-                trackinfo[x].TrackVersion = int.Parse(random.trackVersion);
-                trackinfo[x].PlayerCountry = random.country;
-                trackinfo[x].TrackWinner = int.Parse(random.trackWinner);
+                trackinfo[x].TrackID = int.Parse(track.idUserTrack);
+                trackinfo[x].TotalDownloads = track.downloaded;
+                trackinfo[x].TrackDesign = track.content;
+                trackinfo[x].RateAverage = int.Parse(track.ratingAverage);
+                trackinfo[x].TrackVersion = int.Parse(track.trackVersion);
+                trackinfo[x].PlayerCountry = track.country;
+                trackinfo[x].TrackWinner = int.Parse(track.trackWinner);
                 // Only one track is expected to carry TrackWinner == 1. If several do, the last
                 // one in the list is remembered as the winner.
                 if (trackinfo[x].TrackWinner == 1)
@@ -561,7 +561,7 @@ public class Contest : MonoBehaviour
                     index = indexWinner;
                     trackIdWinner = trackinfo[x].TrackID;
                 }
-                string fmtbestLap = HTRUtils.FmtTime(random.bestLap); //essa funcao transforma o valor recebido do server para exibicao no formato do tempo, pois o server entrega no tempo medida em milisegundos
+                string fmtbestLap = HTRUtils.FmtTime(track.bestLap); //essa funcao transforma o valor recebido do server para exibicao no formato do tempo, pois o server entrega no tempo medida em milisegundos
                 // The lap is stored in the value that GetFromFmtTime reads back from the formatted
                 // text, not the raw server milliseconds.
                 trackinfo[x].BestLap = HTRUtils.GetFromFmtTime(fmtbestLap);
