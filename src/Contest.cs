@@ -948,20 +948,20 @@ public class Contest : MonoBehaviour
 
         for (int x = 0; x < qtdInserted; x++)
         {
-            int idxZERO = -1;
+            int idxRandom = -1;
             int y = 0;
 
             do
             {
                 // Unity's integer Random.Range excludes its maximum, so the pick is any received
                 // track from 0 to pistasAvailable - 1.
-                idxZERO = UnityEngine.Random.Range(0, pistasAvailable);
+                idxRandom = UnityEngine.Random.Range(0, pistasAvailable);
 
                 // A pick is retried while its TrackID matches one of the IDs that started in the
                 // first slots.
                 for (y = 0; y < idInserted.Length; y++)
                 {
-                    if (idInserted[y] == trackinfo[idxZERO].TrackID)
+                    if (idInserted[y] == trackinfo[idxRandom].TrackID)
                         break;
                 }
             } while (y < idInserted.Length);
@@ -969,12 +969,12 @@ public class Contest : MonoBehaviour
             // Swaps the object references rather than copying fields, so each track's data stays
             // together.
             CustomTrackInfo temp = trackinfo[x];
-            trackinfo[x] = trackinfo[idxZERO];
-            trackinfo[idxZERO] = temp;
+            trackinfo[x] = trackinfo[idxRandom];
+            trackinfo[idxRandom] = temp;
             // indexWinner follows the winner to its new slot.
             if (indexWinner == x)
-                indexWinner = idxZERO;
-            else if (indexWinner == idxZERO)
+                indexWinner = idxRandom;
+            else if (indexWinner == idxRandom)
                 indexWinner = x;
         }
     }
