@@ -395,9 +395,9 @@ public class Community : MonoBehaviour {
     /// <summary>
     /// Out-of-range indexes are ignored, and the active state changes only when it differs.
     /// </summary>
-    void GameObjectActive(GameObject[] arrayObj, bool show, int startIdx) {
-        if (startIdx >= 0 && startIdx < arrayObj.Length && arrayObj[startIdx].active != show) {
-            arrayObj[startIdx].SetActiveRecursively(show);
+    void GameObjectActive(GameObject[] arrayObj, bool show, int idx) {
+        if (idx >= 0 && idx < arrayObj.Length && arrayObj[idx].active != show) {
+            arrayObj[idx].SetActiveRecursively(show);
         }
     }
 

@@ -1725,15 +1725,15 @@ private void resetaPistaPosicaoZero()
 		}
 	}
 	
-	private void RenderToTexture(bool show, int startIdx)
+	private void RenderToTexture(bool show, int idx)
 	{
-		if(startIdx >= 0 && startIdx< renderTexture.Length)
+		if(idx >= 0 && idx< renderTexture.Length)
 		{	
 			// Objects already in the wanted state are skipped to avoid a recursive activation pass
 			// every call.
-			if (renderTexture[startIdx].active != show)
+			if (renderTexture[idx].active != show)
 			{	
-				renderTexture[startIdx].SetActiveRecursively(show);
+				renderTexture[idx].SetActiveRecursively(show);
 			}
 		}
 	}
