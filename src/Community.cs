@@ -253,8 +253,8 @@ public class Community : MonoBehaviour {
 
                     // The best lap goes through a format and parse round trip so the stored value
                     // matches what FmtTime displays.
-                    string lastLapfmt = HTRUtils.FmtTime(trackInfo.bestLap);
-                    trackinfoCache[i].BestLap = HTRUtils.GetFromFmtTime(lastLapfmt);
+                    string bestLapFmt = HTRUtils.FmtTime(trackInfo.bestLap);
+                    trackinfoCache[i].BestLap = HTRUtils.GetFromFmtTime(bestLapFmt);
 
                     trackinfoCache[i].IsPlayer = false;
                     trackinfoCache[i].IsShared = true;
