@@ -421,7 +421,7 @@ public class Community : MonoBehaviour {
         raceBtn.gameObject.SetActiveRecursively(enableRaceBtn);
         deleteBtn.gameObject.SetActiveRecursively(enableDeleteBtn);
         downloadBtn.gameObject.SetActiveRecursively(enableDownloadBtn);
-        noTrackSelectedLabel.gameObject.SetActiveRecursively(trackInfoSelected == null); ;
+        noTrackSelectedLabel.gameObject.SetActiveRecursively(trackInfoSelected == null);
         
         for (int i = 0; i < slicedActionButtons.Length && i < arrowActionButtons.Length; i++) {
             if (i == (int)searchMode) {
