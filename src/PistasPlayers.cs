@@ -984,7 +984,7 @@ public class PistasPlayers : MonoBehaviour {
                 	if(i == 0)
                 	{
 	                	// controle de página
-                		pagDownload -= 3;	
+                		pagDownload -= pistasPorPag;	
                 	}
 					if(pistaNaoSelecionada == 0)
 					{
@@ -1164,7 +1164,7 @@ public class PistasPlayers : MonoBehaviour {
 			
 			// The same crossed naming applies to downloaded offsets. The prev sprite is disabled
 			// once the current offset shows the last tracks.
-			if(pagDownload >= PistasDownload.Count-3)
+			if(pagDownload >= PistasDownload.Count-pistasPorPag)
 			{
 				spritePrev.spriteId = spritePrev.GetSpriteIdByName(setaDisable);
 			}
@@ -1232,9 +1232,9 @@ private void resetaPistaPosicaoZero()
 		{
 			// On the downloaded screen pagDownload is a track offset in steps of 3, not a page
 			// number. The last allowed offset is the one whose page still starts before Count - 3.
-			if(pagDownload < PistasDownload.Count - 3)
+			if(pagDownload < PistasDownload.Count - pistasPorPag)
 			{
-				pagDownload += 3;
+				pagDownload += pistasPorPag;
 				fillPistasDownload();
 				FillPanelDetails(0);
 				paginaAcessadaPrimeiraVez = true;
@@ -1271,7 +1271,7 @@ private void resetaPistaPosicaoZero()
 		{
 			if(pagDownload > 0)
 			{
-				pagDownload -= 3;
+				pagDownload -= pistasPorPag;
 				fillPistasDownload();
 				FillPanelDetails(0);
 			}
