@@ -24,7 +24,7 @@ public class ShareTrackManager : ServerManager {
 	public static string FIELD_CONTENT = "content";
 	public static string FIELD_ACTION = "action";
 	public static string FIELD_FILE_UPDATE = "fileUpload";	// image file
-	public static string FIELD_CREATED_BY = "createdBy";	// UUID
+	public static string FIELD_CREATED_BY = "createdBy";	// Player name
 	public static string FIELD_PLATFORM = "platform"; // Platform being using by the user
 	public static string FIELD_VERSION = "version"; // App version
 	public static string FIELD_LIST_TYPE = "type"; // Order of the list
@@ -38,7 +38,7 @@ public class ShareTrackManager : ServerManager {
 	public static string FIELD_CONTEST = "contest";	// Values sets: 0 - not contest ; 1 - Contest; 2 - Only track qualifying and contest
 	
 	// Types of action
-	public enum Action { SAVE, UPDATE, DELETE }	// (1) Save a track	(2) Update a track	(3) Delete a track
+	public enum Action { SAVE, UPDATE, DELETE }	// (0) Save a track	(1) Update a track	(2) Delete a track
 	
 	public const int SCREENSHOT_WIDTH = 257;
 	public const int SCREENSHOT_HEIGHT = 161;
