@@ -285,10 +285,10 @@ public class PlayerTrackLoad : MonoBehaviour
 						// once as "_trackInfo" and the old keys are deleted, so the next load
 						// takes the branch below.
 						if (PlayerPrefs.HasKey (pistasJogador [i] + "_track")) {
-								int[] cameliose = PlayerPrefsX.GetIntArray (pistasJogador [i] + "_track");
+								int[] pistaAntiga = PlayerPrefsX.GetIntArray (pistasJogador [i] + "_track");
 								CustomTrackInfo nTrackInfo = ScriptableObject.CreateInstance<CustomTrackInfo> ();
 								nTrackInfo.TrackName = pistasJogador [i];
-								nTrackInfo.TrackDesign = HTRUtils.IntArrayToString (cameliose);
+								nTrackInfo.TrackDesign = HTRUtils.IntArrayToString (pistaAntiga);
 								nTrackInfo.BestLap = PlayerPrefs.GetFloat (pistasJogador [i] + "_record");
 								PlayerPrefs.DeleteKey (pistasJogador [i] + "_track");
 								PlayerPrefs.DeleteKey (pistasJogador [i] + "_record");
@@ -297,9 +297,9 @@ public class PlayerTrackLoad : MonoBehaviour
 								// empty array is still saved and only left out because it is not
 								// closed.
 								bool mustRemovePista = false;
-								if (cameliose.Length == 0) {
+								if (pistaAntiga.Length == 0) {
 										mustRemovePista = true;
-								} else if (cameliose [cameliose.Length - 1] == 10) {
+								} else if (pistaAntiga [pistaAntiga.Length - 1] == 10) {
 										nTrackInfo.IsClosed = true;
 								}				
                 
