@@ -127,7 +127,6 @@ public class PlayerTrackLoad : MonoBehaviour
 				// A valid email sets the ACCEPTED state, which MessageSharingTrack reads when the
 				// server replies.
 				if(HTRUtils.IsValidEmail(txtEmail.Text.ToString())){
-					ShareTrackManager.Action action = ShareTrackManager.Action.SAVE;
 					PlayerPrefs.SetInt(MainScript.KEY_PLAYER_EMAIL, 1);
 					shareTrackContest = SMShareTrackContest.ACCEPTED;
 					manager.RequestShareTrackContestRules (txtEmail.Text.ToString(), MainScript.PLATFORM, MainScript.VERSION);
@@ -202,8 +201,7 @@ public class PlayerTrackLoad : MonoBehaviour
        
        public bool isTrackRotating()
        {
-       	bool bol = true;
-       	      	return rotacionarPivot==bol;}
+       	      	return rotacionarPivot;}
        public void setTrackRotating(bool state)
        {rotacionarPivot=state;}
 
