@@ -502,8 +502,8 @@ public class PlayerTrackLoad : MonoBehaviour
         void Update(){
         	textoContratoCampeonato ();
 	       		// The flags are checked in priority order and each one is cleared by its handler.
-	       		// CarregaPista does not return, so in that same frame a set GeraPista rebuilds
-	       		// once more.
+	       		// CarregaPista does not return, but its rebuild clears GeraPista and MataPista, so
+	       		// the rest of Update runs in that same frame.
 	       		if(GravaPista)
 	       		{
 	       			GravaPistaF();
@@ -531,8 +531,8 @@ public class PlayerTrackLoad : MonoBehaviour
 	       		{
 	       			if(rotacionarPivot)
                		{	
-						// The rotation runs only when nothing was rebuilt this frame, because the
-						// branches above return early.
+						// The rotation is skipped only in a frame that GravaPista, GeraPista or MataPista
+						// handled, because those branches return early.
 						centro.transform.RotateAroundLocal (Vector3.up, Time.deltaTime/5);
                		}
               		else{centro.localRotation = Quaternion.AngleAxis(45,Vector3.up);}

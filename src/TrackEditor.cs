@@ -435,8 +435,8 @@ public class TrackEditor : MonoBehaviour
             pecaOver = 19;
             modificandoPeca = false;
         }
-		// Only one pending operation runs per frame. Generating has priority, then saving, then
-		// loading, then deleting. The early returns skip the rest of Update for that frame.
+		// Generating has priority, then saving, then loading, then deleting. All but loading
+		// return early and skip the rest of Update, so a delete can follow a load in one frame.
 		if(GeraPista)
         {
 			// The new instance is built before the old one is destroyed. GeraPistaM stores the
