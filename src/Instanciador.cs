@@ -63,13 +63,13 @@ public class Instanciador : MonoBehaviour {
 		
 		
 		int music = UnityEngine.Random.Range(1, 5);
-		var alabama = (GameObject)Resources.Load("Music" + music);
-		var bahubali = (GameObject)Instantiate(alabama);
-		var musiclibrary = (MusicControl)bahubali.GetComponent("MusicControl");
+		var musicPrefab = (GameObject)Resources.Load("Music" + music);
+		var musicObject = (GameObject)Instantiate(musicPrefab);
+		var musicControl = (MusicControl)musicObject.GetComponent("MusicControl");
 		
 		Beep.volume = MainScript.volumefx;
 		
-		musiclibrary.inst = this;
+		musicControl.inst = this;
 		
 		// The upper bound of Random.Range(int, int) is exclusive, so the slot is 0 to 3. It is
 		// shown to the player as 1 to 4.
