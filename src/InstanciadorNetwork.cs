@@ -33,8 +33,8 @@ public class InstanciadorNetwork : MonoBehaviour {
 		public int passby = 0;
 		public Transform[] SpotPosition= new Transform[4];
 		
-		private CommonData[] of;
-		private OficialTimer[] of2;
+		private CommonData[] players;
+		private OficialTimer[] timers;
 		
 	void Start () {
 		Finished = false;
@@ -80,34 +80,34 @@ public class InstanciadorNetwork : MonoBehaviour {
 		{	
 			Cam.cameran = 4;
 				
-				if(of == null)
+				if(players == null)
 				{
 					// The scene lookups are cached the first finished frame. Cars that appear
 					// later are not included.
-					of = (CommonData[]) FindSceneObjectsOfType(typeof(CommonData));
+					players = (CommonData[]) FindSceneObjectsOfType(typeof(CommonData));
 				}
-				if(of2 == null)
+				if(timers == null)
 				{
-					of2 = (OficialTimer[]) FindSceneObjectsOfType(typeof(OficialTimer));
+					timers = (OficialTimer[]) FindSceneObjectsOfType(typeof(OficialTimer));
 				}
 				
-				for(int i = 0; i <of.Length; i++)
+				for(int i = 0; i <players.Length; i++)
 				{	
 					// position is 1-based. 0 means no place yet, and those entries are skipped.
-					if(of[i].off != null && of[i].position>0)
+					if(players[i].off != null && players[i].position>0)
 					{
-						of[i].off.transform.position = SpotPosition[of[i].position-1].position;
-						of[i].off.transform.rotation = SpotPosition[0].transform.rotation;
+						players[i].off.transform.position = SpotPosition[players[i].position-1].position;
+						players[i].off.transform.rotation = SpotPosition[0].transform.rotation;
 						
-						of[i].off.rigidbody.isKinematic = true;
+						players[i].off.rigidbody.isKinematic = true;
 						
-						acelera destest = (acelera) of[i].off.gameObject.GetComponent("acelera");
+						acelera destest = (acelera) players[i].off.gameObject.GetComponent("acelera");
 						destest.onlinemode = true;
 					}
 				}
-				for(int i = 0; i <of2.Length; i++)
+				for(int i = 0; i <timers.Length; i++)
 				{
-					of2[i].rigidbody.useGravity = false;
+					timers[i].rigidbody.useGravity = false;
 				}
 			}
 		
