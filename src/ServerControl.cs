@@ -33,7 +33,7 @@ public class ServerControl : MonoBehaviour {
 	// Use this for initialization
 	void Start () {
 		listaDePistasOri.ClearList(true);
-		string [] oi = nomedaspistasoriginais;
+		string [] nomes = nomedaspistasoriginais;
 		// Four racer slots. -1 marks a number not yet used.
 		playersnumbers = new int [4];
 		for (int i =  0; i < playersnumbers.Length ; i++)
@@ -42,14 +42,14 @@ public class ServerControl : MonoBehaviour {
 		}
 		// The first track is always listed. Later ones appear only when the matching Colocacoes
 		// entry is 1 or the index is above 13.
-		UIListItem ok = (UIListItem) listaDePistasOri.CreateItem(itemDaListaori,oi[0]);
-		ok.Data= oi[0];
-		for (int i = 1; i < oi.Length  ; i++)
+		UIListItem item = (UIListItem) listaDePistasOri.CreateItem(itemDaListaori,nomes[0]);
+		item.Data= nomes[0];
+		for (int i = 1; i < nomes.Length  ; i++)
 		{
 			if ( MainScript.Colocacoes[MainScript.dificuldade][i-1]==1 || i > 13)
 			{
-				 ok = (UIListItem) listaDePistasOri.CreateItem(itemDaListaori,oi[i]);
-				ok.Data= oi[i];
+				 item = (UIListItem) listaDePistasOri.CreateItem(itemDaListaori,nomes[i]);
+				item.Data= nomes[i];
 			}
 		}
 		AchaPistaPlayerValidas();
@@ -80,8 +80,8 @@ public class ServerControl : MonoBehaviour {
 				// A player who joins after the race has started is disconnected.
 				if (StartRace)
 				{
-					CommonData Ok = (CommonData) Cdata.GetComponent("CommonData");
-					Ok.GetOut();
+					CommonData atrasado = (CommonData) Cdata.GetComponent("CommonData");
+					atrasado.GetOut();
 					
 					return;
 				}
@@ -158,7 +158,7 @@ public class ServerControl : MonoBehaviour {
 	
 	public void StartRacing()
 	{
-		bool durao = true;
+		bool todosprontos = true;
 		if (Network.isServer == true) 
 		{
 			if (alguemjaconectou == false)
@@ -173,10 +173,10 @@ public class ServerControl : MonoBehaviour {
 					{
 						// The host's own entry is not required to be ready.
 						if (players[i].clientready == false && players[i].ThisisMine()== false)
-							durao = false;
+							todosprontos = false;
 					}
 				}
-				if (durao)
+				if (todosprontos)
 				{
 				// Unlisted so no one else joins. The host starts locally, and the buffered RPC
 				// starts everyone else.
@@ -238,7 +238,7 @@ public class ServerControl : MonoBehaviour {
 	private void AchaPistaPlayerValidas()
 	{
 		 string [] nomes = PlayerPrefsX.GetStringArray("pistaNomes",string.Empty,0);
-		int oi=0;
+		int quantas=0;
 		
 		string [] nomesv =  new string [nomes.Length];
 		string [] cstats =  new string [nomes.Length];
@@ -256,13 +256,13 @@ public class ServerControl : MonoBehaviour {
 				continue;			
 			}
 					
-			nomesv[oi]= nomes[i];
-					oi++;
+			nomesv[quantas]= nomes[i];
+					quantas++;
 					
 		}
-		int ok = oi;
+		int ok = quantas;
 		nomePistaPlayerValidas = new string [ok];
-		for (int i = 0 ; i < oi ; i++)
+		for (int i = 0 ; i < quantas ; i++)
 		{
 			nomePistaPlayerValidas[i]=nomesv[i];
 		}
@@ -288,17 +288,17 @@ public class ServerControl : MonoBehaviour {
 		{
 			string pista;
 			
-			int yyy = 0;
+			int indice = 0;
 			for (int i = 0 ; i < pistasoriginais.Length ; i++)
 			{
-				// If no name matches, yyy stays 0 and the first original track is loaded.
+				// If no name matches, indice stays 0 and the first original track is loaded.
 				if (nomedaspistasoriginais[i] == listaDePistasOri.SelectedItem.Text)
 				{
-					yyy = i;
+					indice = i;
 					break;
 				}
 			}			
-			  pista = pistasoriginais[yyy];			
+			  pista = pistasoriginais[indice];			
 			
 			
 			if (semente.CarregaPistaStringArray(pista))
