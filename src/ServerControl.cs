@@ -260,8 +260,7 @@ public class ServerControl : MonoBehaviour {
 					quantas++;
 					
 		}
-		int ok = quantas;
-		nomePistaPlayerValidas = new string [ok];
+		nomePistaPlayerValidas = new string [quantas];
 		for (int i = 0 ; i < quantas ; i++)
 		{
 			nomePistaPlayerValidas[i]=nomesv[i];
