@@ -79,8 +79,7 @@ public class LeaderboardManager {
 		{
 			if (_submit.GetErrorMsg() == null) 
 			{
-				string returnMsg  = _submit.GetContent();				
-				_leaderboard 	  = ParseLeaderboardRequest(returnMsg);				
+				_leaderboard 	  = ParseLeaderboardRequest(_submit.GetContent());				
 				transactionState = SMStates.TRANSACTION_FINISHED_OK;
 			} 
 			else 
