@@ -40,11 +40,11 @@ public class Congratulations : MonoBehaviour {
         }
 
         // Equipamentos[0] indexes carrosplayers, so it must be a valid index into that array.
-        atual = (GameObject)Instantiate(carrosplayers[MainScript.Equipamentos[0]], CarroPlayer.transform.position, CarroPlayer.transform.localRotation);
+        atual = (GameObject)Instantiate(carrosplayers[MainScript.Equipamentos[(int)MainScript.Partes.Carenagem]], CarroPlayer.transform.position, CarroPlayer.transform.localRotation);
         acelera atualcarro = (acelera)atual.GetComponent("acelera");
         atualcarro.player = true;
         atualcarro.onlinemode = true;
-        atualcarro.carenagem = MainScript.Equipamentos[0];
+        atualcarro.carenagem = MainScript.Equipamentos[(int)MainScript.Partes.Carenagem];
 
         // A kinematic body stays in place on the showcase turntable instead of falling under
         // physics.

@@ -84,14 +84,14 @@ public class Instanciador : MonoBehaviour {
 		
 		int i;
 		
-		prev[playercar] = MainScript.Equipamentos[0];
+		prev[playercar] = MainScript.Equipamentos[(int)MainScript.Partes.Carenagem];
 		
 		for( i = 0; i<4; i++)
 		{
 			
 			if(i == playercar)
 			{
-			ingamecars[i] = (GameObject)Instantiate(carros[MainScript.Equipamentos[0]], posicoes[i].transform.position, posicoes[i].transform.rotation);
+			ingamecars[i] = (GameObject)Instantiate(carros[MainScript.Equipamentos[(int)MainScript.Partes.Carenagem]], posicoes[i].transform.position, posicoes[i].transform.rotation);
 			player = ingamecars[i].GetComponent<OficialTimer>();
 			}
 		    else
@@ -101,7 +101,7 @@ public class Instanciador : MonoBehaviour {
 				if(MainScript.isQuickPlay)
 					continue;
 				
-				int id = MainScript.Equipamentos[0];
+				int id = MainScript.Equipamentos[(int)MainScript.Partes.Carenagem];
 				
 				// Keeps drawing ids from 0 to 15 until one is not in prev. This only ends if
 				// carros holds more distinct ids than there are cars on the grid.
@@ -137,7 +137,7 @@ public class Instanciador : MonoBehaviour {
 				
 				ingamecars[i].name = ingamecars[i].name + "player";
 				acelest.player = true;
-				acelest.carenagem = MainScript.Equipamentos[0];
+				acelest.carenagem = MainScript.Equipamentos[(int)MainScript.Partes.Carenagem];
 				Cam.target = ingamecars[i];
 				Cam.targetfront = ingamecars[i].transform.FindChild("train");
 				Cam.targetacel = ingamecars[i].GetComponent<acelera>();

@@ -52,7 +52,7 @@ public class InstanciadorNetwork : MonoBehaviour {
 	{
 		// Network.Instantiate creates the car on every connected peer in network group 0. The
 		// player's equipped car is always used.
-		mycar = (GameObject)Network.Instantiate(carros[MainScript.Equipamentos[0]], posicoes[largada].transform.position, posicoes[largada].transform.rotation,0);
+		mycar = (GameObject)Network.Instantiate(carros[MainScript.Equipamentos[(int)MainScript.Partes.Carenagem]], posicoes[largada].transform.position, posicoes[largada].transform.rotation,0);
 		OficialT[largada] = (OficialTimer) mycar.GetComponent("OficialTimer");
 		script = (acelera) mycar.GetComponent("acelera");
 		

@@ -31,10 +31,10 @@ public class NetworkRecords : MonoBehaviour {
 		manager.AddField("hash", HTRUtils.Md5Sum(hashStr));
 		manager.AddField("ip", SystemInfo.deviceUniqueIdentifier);
 		manager.AddField("track", HTRUtils.GetTrackName(Application.loadedLevelName));
-		manager.AddField("NomeDaBolha", MainScript.nomesCarrosBD[MainScript.Equipamentos[0]]); //Bolha
-		manager.AddField("chassi", MainScript.Equipamentos[1]);
-		manager.AddField("motor", MainScript.Equipamentos[8]);
-		manager.AddField("pneu", MainScript.Equipamentos[4]);
+		manager.AddField("NomeDaBolha", MainScript.nomesCarrosBD[MainScript.Equipamentos[(int)MainScript.Partes.Carenagem]]); //Bolha
+		manager.AddField("chassi", MainScript.Equipamentos[(int)MainScript.Partes.Chassi]);
+		manager.AddField("motor", MainScript.Equipamentos[(int)MainScript.Partes.Motor]);
+		manager.AddField("pneu", MainScript.Equipamentos[(int)MainScript.Partes.Roda]);
 		if(MainScript.PlayerCountryCode == null){
 			MainScript.PlayerCountryCode = string.Empty;
 		}
