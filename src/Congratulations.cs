@@ -85,8 +85,8 @@ public class Congratulations : MonoBehaviour {
 	
 	
 	/// <summary>
-	/// The car is parented each frame and rotated with CarroPlayer at Time.deltaTime / 6 radians
-	/// per second.
+	/// The car is parented each frame and rotated with CarroPlayer by Time.deltaTime / 6 radians,
+	/// a sixth of a radian per second.
 	/// </summary>
 	void Update(){   
 		atual.transform.parent = CarroPlayer.transform;

@@ -103,8 +103,8 @@ public class Instanciador : MonoBehaviour {
 				
 				int id = MainScript.Equipamentos[(int)MainScript.Partes.Carenagem];
 				
-				// Keeps drawing ids from 0 to 15 until one is not in prev. This only ends if
-				// carros holds more distinct ids than there are cars on the grid.
+				// Keeps drawing ids from 0 to 15 until one is not in prev. prev holds at most
+				// four ids, so a free one always turns up.
 				for(;;)
 				{
 					id = UnityEngine.Random.Range(0, 16);
@@ -220,8 +220,8 @@ public class Instanciador : MonoBehaviour {
 				countdown-=(Time.deltaTime/8);
 				
 				
-				// passby is the next rounded value that should beep. It starts at 0 and is set to
-				// one below each match, so each whole number beeps once as it is reached.
+				// passby is the next rounded value that should beep, set to one below after each
+				// match. From its default of 0, only the rounded 0 beeps.
 				if(Mathf.RoundToInt(countdown) == passby)
 				{
 					passby = Mathf.RoundToInt(countdown)-1;

@@ -94,8 +94,8 @@ public class PositionControl : MonoBehaviour {
 					finishcont++;
 			}
 			
-			// Once the player finishes, every car is marked finished. Each total time is raised to
-			// at least 1 more than the car ahead of it, so the sorted order carries into the
+			// Once the player finishes, every car is marked finished. A total time not above the
+			// car ahead's is raised to 1 more than it, so the sorted order carries into the
 			// results.
 			if(inst.player.finish && !entrou)
 			{
