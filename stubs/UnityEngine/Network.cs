@@ -5,8 +5,9 @@
 // target) are logged in Network.sentRPCs. Each frame while another peer is connected, the views of this
 // peer write their observed component's state (OnSerializeNetworkView), logged in Network.sentStates.
 // The engine's callbacks (OnServerInitialized, OnConnectedToServer, OnPlayerConnected,
-// OnMasterServerEvent, ...) reach every behaviour at the next frame. A test plays the other peers
-// through the few members marked "stand-in only".
+// OnMasterServerEvent, ...) reach every behaviour at the next frame; Disconnect's
+// OnDisconnectedFromServer reaches them at once. A test plays the other peers through the few
+// members marked "stand-in only".
 using System;
 using System.Collections.Generic;
 using System.Reflection;
