@@ -60,14 +60,14 @@ public class NetworkMananger : MonoBehaviour {
                 {
 					
 					print("Game name: " + hostList[game].gameName);
-					UIListItem ok = (UIListItem) Listserver.CreateItem(itemDaLista,game);
+					UIListItem item = (UIListItem) Listserver.CreateItem(itemDaLista,game);
 					
-					ok.Text = ": "+hostList[game].gameName;
+					item.Text = ": "+hostList[game].gameName;
 					
 					
 					// Each item stores the HostData so ConectTo can connect straight from the
 					// selection.
-					ok.Data = hostList[game];
+					item.Data = hostList[game];
                     
                 }
 
