@@ -70,7 +70,7 @@ namespace UnityEngine
 		public void Apply() { }
 		internal override void DestroyNow() { base.DestroyNow(); pixels = new Color[0]; }
 
-		// a PNG file of the pixels (RGB, no filter, stored deflate blocks)
+		// a PNG file of the pixels (RGB, no filter, zlib-compressed at the fastest level)
 		public byte[] EncodeToPNG()
 		{
 			System.IO.MemoryStream raw = new System.IO.MemoryStream();
