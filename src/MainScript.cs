@@ -316,7 +316,7 @@ public class MainScript : MonoBehaviour
 	{
 		GameObject obj = GameObject.Find("PlayerPrefsManager");
 		// Creates the PlayerPrefsManager object on first use so later loads find the existing one.
-		if ((UnityEngine.Object)obj == null)
+		if (obj == null)
 		{
 			obj = new GameObject("PlayerPrefsManager");
 			obj.AddComponent(typeof(PlayerPrefsManager));
