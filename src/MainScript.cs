@@ -302,8 +302,7 @@ public class MainScript : MonoBehaviour
 			cars  += ",carro_" + i + ":" + Carenagem[i];
 		}
 		
-		string result = coins + "," + chassis + "," + engines + "," + wheels + "," + cars;
-		return result;
+		return coins + "," + chassis + "," + engines + "," + wheels + "," + cars;
 	}
 
 	
