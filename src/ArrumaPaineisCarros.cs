@@ -17,7 +17,7 @@ public class ArrumaPaineisCarros : MonoBehaviour
         if (runOnce)
         {
             carenagemID = new int[carrosFeatured.Length];
-            int carrosFeaturedStartPanelIndex = this.carrosFeaturedStartPanelIndex;
+            int nextIndex = this.carrosFeaturedStartPanelIndex;
             for (int i = 0; i < carrosFeatured.Length; i++)
             {
                 // Panel i maps to body carrosFeaturedStartPanelIndex + i - 1.
@@ -26,8 +26,8 @@ public class ArrumaPaineisCarros : MonoBehaviour
                     // Owned panels get consecutive indices from the start index, and carenagemID
                     // keeps their old index in order. Start 5, panels 0 and 2 owned: new indices 5
                     // and 6, and slots past the owned count stay 0.
-                    carenagemID[carrosFeaturedStartPanelIndex - this.carrosFeaturedStartPanelIndex] = carrosFeatured[i].index;
-                    carrosFeatured[i].index = carrosFeaturedStartPanelIndex++;
+                    carenagemID[nextIndex - this.carrosFeaturedStartPanelIndex] = carrosFeatured[i].index;
+                    carrosFeatured[i].index = nextIndex++;
                 }
                 else
                 {
