@@ -59,7 +59,7 @@ public class PlayerPrefsManager : MonoBehaviour {
         
         PlayerDataFile handle = new PlayerDataFile();
         
-        //decrypt data every time on Awake
+        //decrypt data on Awake, when the last quit stored it encrypted
         if(safeMode > 0) {
             // Length counts every cell of the two-column array, so halving it gives the row count.
             int fullLenght = playerPrefsKeys.Length / 2;
@@ -196,7 +196,7 @@ public class PlayerPrefsManager : MonoBehaviour {
         string[] keys = null;
         string tail = null;
         int location = 0; // 1 == head, 2 == tail
-        // Downloaded tracks are stored under "trackInfo_" plus the name. User tracks are stored
+        // Downloaded tracks are stored under "trackInfo_" plus the track id. User tracks are stored
         // under the name plus "_trackInfo". Position entries are keys themselves.
         if(key == this.listKeyTracks) {
             keys = PlayerPrefsX.GetStringArray(key, '|', string.Empty, 0);
