@@ -15,12 +15,11 @@ namespace UnityEngine
 		public string tag = "Untagged";
 
 		public GameObject() : this("New Game Object") { }
-		public GameObject(string name) : this(name, true) { }
-		public GameObject(string name, params Type[] components) : this(name, true)
+		public GameObject(string name, params Type[] components) : this(name)
 		{
 			foreach (Type t in components) AddComponent(t);
 		}
-		internal GameObject(string name, bool register)
+		public GameObject(string name)
 		{
 			this.name = name;
 			transformComponent = new Transform();

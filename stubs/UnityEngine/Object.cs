@@ -91,7 +91,7 @@ namespace UnityEngine
 
 		private static GameObject CopyObject(GameObject src, Dictionary<Object, Object> map, List<Component> made)
 		{
-			GameObject copy = new GameObject(src.name, false);
+			GameObject copy = new GameObject(src.name);
 			copy.layer = src.layer;
 			copy.tag = src.tag;
 			copy.SetActiveFlag(src.active);
